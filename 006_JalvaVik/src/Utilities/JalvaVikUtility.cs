@@ -42,9 +42,9 @@ namespace JalvaVik.Utilities
                 // when the threshold changes.
                 SumK0 = SumK1 = CountK0 = CountK1 = 0;
 
-                for (int i = 0; i < a_image_data.GetUpperBound(0); i++)
+                for (int i = 0; i <= a_image_data.GetUpperBound(0); i++)
                 {
-                    for (int j = 0; j < a_image_data.GetUpperBound(1); j++)
+                    for (int j = 0; j <= a_image_data.GetUpperBound(1); j++)
                     {
                         int TempIntensity = a_image_data[i, j].GetIntensity();
 

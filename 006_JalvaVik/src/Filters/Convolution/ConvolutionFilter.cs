@@ -70,9 +70,9 @@ namespace JalvaVik.Filters.Convolution
 
                 Size l_kernel_size = new Size(a_convolution_filter.ConvolutionKernel.GetUpperBound(0) + 1, a_convolution_filter.ConvolutionKernel.GetUpperBound(1) + 1);
 
-                for (int i = 0; i < a_color_data.GetUpperBound(0); i++)
+                for (int i = 0; i <= a_color_data.GetUpperBound(0); i++)
                 {
-                    for (int j = 0; j < a_color_data.GetUpperBound(1); j++)
+                    for (int j = 0; j <= a_color_data.GetUpperBound(1); j++)
                     {
                         // Point3D serves as three double accumulators, with X, Y and Z holding
                         // red, green and blue.
@@ -128,9 +128,9 @@ namespace JalvaVik.Filters.Convolution
 
                 // Each iteration reads only the input and writes only its own result cell, so the
                 // iterations do not depend on one another.
-                Parallel.For(0, a_color_data.GetUpperBound(0), x =>
+                Parallel.For(0, a_color_data.GetUpperBound(0) + 1, x =>
                 {
-                    Parallel.For(0, a_color_data.GetUpperBound(1), y =>
+                    Parallel.For(0, a_color_data.GetUpperBound(1) + 1, y =>
                     {
                         Point3D colourSum = new Point3D(0, 0, 0);
                         for (int kx = x - KernelSize.Width / 2; kx <= x + KernelSize.Width / 2; kx++)
@@ -178,9 +178,9 @@ namespace JalvaVik.Filters.Convolution
                 ResultData = new ImageData(a_color_data.GetData());
                 Size KernelSize = new Size(a_convolution_filter.ConvolutionKernel.GetUpperBound(0) + 1, a_convolution_filter.ConvolutionKernel.GetUpperBound(1) + 1);
 
-                Parallel.For(0, a_color_data.RawData.GetUpperBound(0), x =>
+                Parallel.For(0, a_color_data.RawData.GetUpperBound(0) + 1, x =>
                 {
-                    Parallel.For(0, a_color_data.RawData.GetUpperBound(1), y =>
+                    Parallel.For(0, a_color_data.RawData.GetUpperBound(1) + 1, y =>
                     {
                         Point3D colourSum = new Point3D(0, 0, 0);
                         for (int kx = x - KernelSize.Width / 2; kx <= x + KernelSize.Width / 2; kx++)

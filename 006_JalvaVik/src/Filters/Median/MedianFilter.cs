@@ -31,9 +31,9 @@ namespace JalvaVik.Filters.Median
 
             Size l_aperture = new Size(a_aperture, a_aperture);
 
-            for (int i = 0; i < a_color_data.GetUpperBound(0); i++)
+            for (int i = 0; i <= a_color_data.GetUpperBound(0); i++)
             {
-                for (int j = 0; j < a_color_data.GetUpperBound(1); j++)
+                for (int j = 0; j <= a_color_data.GetUpperBound(1); j++)
                 {
                     // There is one 256-bin histogram per channel, one bin per byte value. They are
                     // rebuilt for every pixel so that counts from the previous window do not carry
@@ -115,9 +115,9 @@ namespace JalvaVik.Filters.Median
             List<int> l_g_values = new List<int>();
             List<int> l_b_values = new List<int>();
 
-            for (int i = 0; i < a_color_data.RawData.GetUpperBound(0); i++)
+            for (int i = 0; i <= a_color_data.RawData.GetUpperBound(0); i++)
             {
-                for (int j = 0; j < a_color_data.RawData.GetUpperBound(1); j++)
+                for (int j = 0; j <= a_color_data.RawData.GetUpperBound(1); j++)
                 {
                     l_r_values.Clear();
                     l_g_values.Clear();

@@ -23,9 +23,9 @@ namespace JalvaVik.Filters.Morphology
             // element needs odd dimensions for a centre to exist.
             Size l_se_size = new Size(a_structuring_element.GetUpperBound(0) + 1, a_structuring_element.GetUpperBound(1) + 1);
 
-            for (int i = 0; i < a_color_data.GetUpperBound(0); i++) 
+            for (int i = 0; i <= a_color_data.GetUpperBound(0); i++) 
             {
-                for (int j = 0; j < a_color_data.GetUpperBound(1); j++)
+                for (int j = 0; j <= a_color_data.GetUpperBound(1); j++)
                 {
                     byte l_min_r = 0; byte l_min_g = 0; byte l_min_b = 0;
 
@@ -81,9 +81,9 @@ namespace JalvaVik.Filters.Morphology
             // The same windowing as in the Color[,] overload above applies here.
             Size l_se_size = new Size(a_structuring_element.GetUpperBound(0) + 1, a_structuring_element.GetUpperBound(1) + 1);
 
-            for (int i = 0; i < a_color_data.GetUpperBound(0); i++)
+            for (int i = 0; i <= a_color_data.GetUpperBound(0); i++)
             {
-                for (int j = 0; j < a_color_data.GetUpperBound(1); j++)
+                for (int j = 0; j <= a_color_data.GetUpperBound(1); j++)
                 {
                     byte l_min_r = 255; byte l_min_g = 255; byte l_min_b = 255;
 
@@ -161,9 +161,9 @@ namespace JalvaVik.Filters.Morphology
 
             Size l_se_size = new Size(a_structuring_element.GetUpperBound(0) + 1, a_structuring_element.GetUpperBound(1) + 1);
 
-            for (int i = 0; i < a_color_data.RawData.GetUpperBound(0); i++)
+            for (int i = 0; i <= a_color_data.RawData.GetUpperBound(0); i++)
             {
-                for (int j = 0; j < a_color_data.RawData.GetUpperBound(1); j++)
+                for (int j = 0; j <= a_color_data.RawData.GetUpperBound(1); j++)
                 {
                     byte l_min_r = 0; byte l_min_g = 0; byte l_min_b = 0;
 
@@ -227,9 +227,9 @@ namespace JalvaVik.Filters.Morphology
 
             Size l_se_size = new Size(a_structuring_element.GetUpperBound(0) + 1, a_structuring_element.GetUpperBound(1) + 1);
 
-            for (int i = 0; i < a_color_data.RawData.GetUpperBound(0); i++)
+            for (int i = 0; i <= a_color_data.RawData.GetUpperBound(0); i++)
             {
-                for (int j = 0; j < a_color_data.RawData.GetUpperBound(1); j++)
+                for (int j = 0; j <= a_color_data.RawData.GetUpperBound(1); j++)
                 {
                     byte l_min_r = 255; byte l_min_g = 255; byte l_min_b = 255;
 

@@ -17,9 +17,9 @@ namespace JalvaVik.Filters.PerPixel
         {
             Color[,] ReturnValue = new Color[a_source_data.GetUpperBound(0) + 1, a_source_data.GetUpperBound(1) + 1];
 
-            for (int i = 0; i < a_source_data.GetUpperBound(0); i++)
+            for (int i = 0; i <= a_source_data.GetUpperBound(0); i++)
             {
-                for (int j = 0; j < a_source_data.GetUpperBound(1); j++)
+                for (int j = 0; j <= a_source_data.GetUpperBound(1); j++)
                 {
                     ReturnValue[i, j] = a_filter(a_source_data[i, j], a_argument);
                 }
@@ -36,9 +36,9 @@ namespace JalvaVik.Filters.PerPixel
         {
             Color[,] ResultData = new Color[a_source_data.GetUpperBound(0) + 1, a_source_data.GetUpperBound(1) + 1];
 
-            Parallel.For(0, a_source_data.GetUpperBound(0), (int x) =>
+            Parallel.For(0, a_source_data.GetUpperBound(0) + 1, (int x) =>
             {
-                Parallel.For(0, a_source_data.GetUpperBound(1), (int y) =>
+                Parallel.For(0, a_source_data.GetUpperBound(1) + 1, (int y) =>
                 {
                     ResultData[x, y] = a_filter(a_source_data[x, y], a_argument);
                 });
@@ -56,9 +56,9 @@ namespace JalvaVik.Filters.PerPixel
             // Writes go to a separate copy, so the filter always sees the original source pixels.
             ImageData ResultData = new ImageData(a_source_data.GetData());
 
-            Parallel.For(0, a_source_data.RawData.GetUpperBound(0), (int x) =>
+            Parallel.For(0, a_source_data.RawData.GetUpperBound(0) + 1, (int x) =>
             {
-                Parallel.For(0, a_source_data.RawData.GetUpperBound(1), (int y) =>
+                Parallel.For(0, a_source_data.RawData.GetUpperBound(1) + 1, (int y) =>
                 {
                     switch(a_color_channel)
                     {

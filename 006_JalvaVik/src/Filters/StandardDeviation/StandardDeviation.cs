@@ -24,9 +24,9 @@ namespace JalvaVik.Filters.StandardDeviation
             Size KernelSize = new Size(a_aperture, a_aperture);
 
             /* var *MA is the arithmetic average of all the values within the kernel */
-            for (int i = 0; i < a_color_data.GetUpperBound(0); i++)
+            for (int i = 0; i <= a_color_data.GetUpperBound(0); i++)
             {
-                for (int j = 0; j < a_color_data.GetUpperBound(1); j++)
+                for (int j = 0; j <= a_color_data.GetUpperBound(1); j++)
                 {
                     double R_MA2 = 0, G_MA2 = 0, B_MA2 = 0;
 
@@ -80,8 +80,8 @@ namespace JalvaVik.Filters.StandardDeviation
 
                     // Results above 255 are clamped before the byte cast.
                     ResultData[i, j] = Color.FromArgb(255, (byte)Math.Min(255.0, Math.Max(0.0, RCOS)), (byte)Math.Min(255.0, Math.Max(0.0, GCOS)), (byte)Math.Min(255.0, Math.Max(0.0, BCOS)));
-                } // for (int j = 0; j < a_color_data.GetUpperBound(1); j++)
-            } // for (int i = 0; i < a_color_data.GetUpperBound(0); i++)
+                } // for (int j = 0; j <= a_color_data.GetUpperBound(1); j++)
+            } // for (int i = 0; i <= a_color_data.GetUpperBound(0); i++)
 
             return ResultData;
         } // public static Color[,] RunFilter( Color[,] a_color_data, int a_aperture )
@@ -98,9 +98,9 @@ namespace JalvaVik.Filters.StandardDeviation
             Size KernelSize = new Size(a_aperture, a_aperture);
 
             /* var *MA is the arithmetic average of all the values within the kernel */
-            Parallel.For(0, a_color_data.GetUpperBound(0), (int i) =>
+            Parallel.For(0, a_color_data.GetUpperBound(0) + 1, (int i) =>
                 {
-                    Parallel.For(0, a_color_data.GetUpperBound(1), (int j) =>
+                    Parallel.For(0, a_color_data.GetUpperBound(1) + 1, (int j) =>
                         {
                             double R_MA2 = 0, G_MA2 = 0, B_MA2 = 0;
 
@@ -144,8 +144,8 @@ namespace JalvaVik.Filters.StandardDeviation
 
 
                             ResultData[i, j] = Color.FromArgb(255, (byte)Math.Min(255.0, Math.Max(0.0, RCOS)), (byte)Math.Min(255.0, Math.Max(0.0, GCOS)), (byte)Math.Min(255.0, Math.Max(0.0, BCOS)));
-                        }); // Parallel.For(0, a_color_data.GetUpperBound(1), (int j) =>
-                }); // Parallel.For(0, a_color_data.GetUpperBound(0), (int i) =>
+                        }); // Parallel.For(0, a_color_data.GetUpperBound(1) + 1, (int j) =>
+                }); // Parallel.For(0, a_color_data.GetUpperBound(0) + 1, (int i) =>
 
             return ResultData;
         } // public static Color[,] RunFilterAsync( Color[,] a_color_data, int a_aperture )

@@ -18,9 +18,9 @@ namespace JalvaVik.Utilities.HistogramTools
             int[] RedFrequencies = new int[256], GreenFrequencies = new int[256], BlueFrequencies = new int[256];
 
             // First pass counts how many pixels hold each value 0..255 in each channel.
-            Parallel.For(0, a_image_data.GetUpperBound(0), (int x) =>
+            Parallel.For(0, a_image_data.GetUpperBound(0) + 1, (int x) =>
                 {
-                    Parallel.For(0, a_image_data.GetUpperBound(1), (int y) =>
+                    Parallel.For(0, a_image_data.GetUpperBound(1) + 1, (int y) =>
                         {
                             RedFrequencies[a_image_data[x, y].R]++;
                             GreenFrequencies[a_image_data[x, y].G]++;
@@ -42,9 +42,9 @@ namespace JalvaVik.Utilities.HistogramTools
             // total of 50 pixels maps to 127.
             float Alpha = (float)(255.0 / ((a_image_data.GetUpperBound(0) + 1) * (a_image_data.GetUpperBound(1) + 1)));
 
-            Parallel.For(0, a_image_data.GetUpperBound(0), (int x) =>
+            Parallel.For(0, a_image_data.GetUpperBound(0) + 1, (int x) =>
                 {
-                    Parallel.For(0, a_image_data.GetUpperBound(1), (int y) =>
+                    Parallel.For(0, a_image_data.GetUpperBound(1) + 1, (int y) =>
                         {
                             // Each channel value is replaced by its scaled cumulative count and
                             // clamped to a byte.
@@ -69,9 +69,9 @@ namespace JalvaVik.Utilities.HistogramTools
 
             int[] RedFrequencies = new int[256], GreenFrequencies = new int[256], BlueFrequencies = new int[256];
 
-            Parallel.For(0, a_image_data.RawData.GetUpperBound(0), (int x) =>
+            Parallel.For(0, a_image_data.RawData.GetUpperBound(0) + 1, (int x) =>
             {
-                Parallel.For(0, a_image_data.RawData.GetUpperBound(1), (int y) =>
+                Parallel.For(0, a_image_data.RawData.GetUpperBound(1) + 1, (int y) =>
                 {
                     RedFrequencies[a_image_data.RawData[x, y, (int)ImageData.ColorChannel.RED]]++;
                     GreenFrequencies[a_image_data.RawData[x, y, (int)ImageData.ColorChannel.GREEN]]++;
@@ -90,9 +90,9 @@ namespace JalvaVik.Utilities.HistogramTools
             // Alpha uses the full pixel count, so the highest running total maps to about 255.
             float Alpha = (float)(255.0 / ((a_image_data.RawData.GetUpperBound(0) + 1) * (a_image_data.RawData.GetUpperBound(1) + 1)));
 
-            Parallel.For(0, a_image_data.RawData.GetUpperBound(0), (int x) =>
+            Parallel.For(0, a_image_data.RawData.GetUpperBound(0) + 1, (int x) =>
             {
-                Parallel.For(0, a_image_data.RawData.GetUpperBound(1), (int y) =>
+                Parallel.For(0, a_image_data.RawData.GetUpperBound(1) + 1, (int y) =>
                 {
                     // Frequencies are gathered for all channels, but only the selected one is
                     // written.
@@ -110,8 +110,8 @@ namespace JalvaVik.Utilities.HistogramTools
                             ResultData.RawData[x,y, (int)ImageData.ColorChannel.BLUE] = (byte)Math.Min(255, Math.Max(0f, (BlueFrequencies[a_image_data.RawData[x, y, (int)ImageData.ColorChannel.BLUE]] * Alpha)));
                             break;
                     } // switch(a_color_channel)
-                }); // Parallel.For(0, a_image_data.RawData.GetUpperBound(1), (int y) =>
-            }); // Parallel.For(0, a_image_data.RawData.GetUpperBound(0), (int x) =>
+                }); // Parallel.For(0, a_image_data.RawData.GetUpperBound(1) + 1, (int y) =>
+            }); // Parallel.For(0, a_image_data.RawData.GetUpperBound(0) + 1, (int x) =>
 
             return ResultData;
         } // public static ImageData EqualizeHistogram( ImageData a_image_data, ImageData.ColorChannel a_color_channel )
@@ -127,9 +127,9 @@ namespace JalvaVik.Utilities.HistogramTools
             // both.
             int RedMin = 255, RedMax = 0, GreenMin = 255, GreenMax = 0, BlueMin = 255, BlueMax = 0;
 
-            Parallel.For(0, a_image_data.GetUpperBound(0), (int x) =>
+            Parallel.For(0, a_image_data.GetUpperBound(0) + 1, (int x) =>
                 {
-                    Parallel.For(0, a_image_data.GetUpperBound(1), (int y) =>
+                    Parallel.For(0, a_image_data.GetUpperBound(1) + 1, (int y) =>
                         {
                             if (a_image_data[x, y].R < RedMin)
                             {
@@ -174,9 +174,9 @@ namespace JalvaVik.Utilities.HistogramTools
             double PBlue = 255.0 / (BlueMax - BlueMin);
             double LBlue = -BlueMin * (255.0 / (BlueMax - BlueMin));
 
-            Parallel.For(0, a_image_data.GetUpperBound(0), (int x) =>
+            Parallel.For(0, a_image_data.GetUpperBound(0) + 1, (int x) =>
                 {
-                    Parallel.For(0, a_image_data.GetUpperBound(1), (int y) =>
+                    Parallel.For(0, a_image_data.GetUpperBound(1) + 1, (int y) =>
                         {
                             // Alpha is set to 255, so the output is always opaque.
                             ResultData[x, y] = Color.FromArgb(255, (byte)Math.Min(255.0, Math.Max(0.0, PRed * a_image_data[x, y].R + LRed)), 
@@ -200,9 +200,9 @@ namespace JalvaVik.Utilities.HistogramTools
 
             int RedMin = 255, RedMax = 0, GreenMin = 255, GreenMax = 0, BlueMin = 255, BlueMax = 0;
 
-            Parallel.For(0, a_image_data.RawData.GetUpperBound(0), (int x) =>
+            Parallel.For(0, a_image_data.RawData.GetUpperBound(0) + 1, (int x) =>
             {
-                Parallel.For(0, a_image_data.RawData.GetUpperBound(1), (int y) =>
+                Parallel.For(0, a_image_data.RawData.GetUpperBound(1) + 1, (int y) =>
                 {
                     if (a_image_data.RawData[x, y, (int)ImageData.ColorChannel.RED] < RedMin)
                     {
@@ -246,9 +246,9 @@ namespace JalvaVik.Utilities.HistogramTools
             double PBlue = 255.0 / (BlueMax - BlueMin);
             double LBlue = -BlueMin * (255.0 / (BlueMax - BlueMin));
 
-            Parallel.For(0, a_image_data.RawData.GetUpperBound(0), (int x) =>
+            Parallel.For(0, a_image_data.RawData.GetUpperBound(0) + 1, (int x) =>
             {
-                Parallel.For(0, a_image_data.RawData.GetUpperBound(1), (int y) =>
+                Parallel.For(0, a_image_data.RawData.GetUpperBound(1) + 1, (int y) =>
                 {
                     switch(a_color_channel)
                     {
