@@ -67,7 +67,7 @@ namespace JalvaVik.Clustering
                         // For each cluster, this picks the member whose value is nearest the
                         // centroid. A cluster whose members are all farther than white stays
                         // white.
-                        if (a_distance_metric(a_value_metric(a_data_set[x].Color), a_centroids[y]) < a_distance_metric(a_value_metric(a_data_set[x].Color), a_value_metric(_CENTROIDS[y])))
+                        if (a_distance_metric(a_value_metric(a_data_set[x].Color), a_centroids[y]) < a_distance_metric(a_value_metric(_CENTROIDS[y]), a_centroids[y]))
                         {
                             _CENTROIDS[y] = a_data_set[x].Color;
                         }
