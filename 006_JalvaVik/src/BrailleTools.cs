@@ -7,7 +7,7 @@ namespace JalvaVik
     /// </summary>
     public static class BrailleTools
     {
-        public static bool[,] ToDots( Color[,] a_source_image, int a_threshold = 128)
+        public static bool[,] ToDots(this Color[,] a_source_image, int a_threshold = 128)
         {
             bool[,] ReturnValue = new bool[a_source_image.GetUpperBound(0) + 1, a_source_image.GetUpperBound(1) + 1];
 
@@ -29,6 +29,6 @@ namespace JalvaVik
             }
 
             return ReturnValue;
-        } // public static bool[,] ToDots( Color[,] a_source_image, int a_threshold = 128 )
+        } // public static bool[,] ToDots(this Color[,] a_source_image, int a_threshold = 128 )
     } // public static class BrailleTools
 } // namespace JalvaVik
