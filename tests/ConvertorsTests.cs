@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Xunit;
+
+public class ConvertorsTests
+{
+    const string Marker = "\x1B\x04\x00\x00\x01";
+
+    // One page 4 dots wide and 7 rows high: row 0 has dots in columns 0 and 3, the rest is blank.
+    static string Page()
+    {
+        var bytes = new List<byte> { 4, 0, 7, 0, 0, 0, 0, 0, 0, 0, 0 };
+        bytes.AddRange(new byte[] { 0x80, 1, 2, 0, 0x80, 1, 0, 2, 0x80, 12, 0, 0, 0xFF });
+        // Decoded the way the editor reads a .prn file.
+        return Encoding.GetEncoding(1252).GetString(bytes.ToArray());
+    }
+
+    [Fact]
+    public void OnePageJobGivesTheCellsOfItsRaster()
+    {
+        List<string> pages = Convertors.Convert.doConversion(Marker + Page(), 2);
+
+        Assert.Equal("\u001BFgg2\u001BT@" + "!(" + System.Environment.NewLine + "\x0c\x1a", Assert.Single(pages));
+    }
+
+    [Fact]
+    public void FirstPrinterTypeCentresTheLineAndEndsWithoutFormFeed()
+    {
+        string page = Convertors.Convert.doConversion(Marker + Page(), 1)[0];
+
+        Assert.Equal(new string(' ', 103) + "!(", page.Split('\r', '\n')[0].Substring(8));
+        Assert.EndsWith("\n\x1a", page);
+    }
+
+    [Fact]
+    public void TwoMarkersGiveTwoPages()
+    {
+        List<string> pages = Convertors.Convert.doConversion(Marker + Page() + Marker + Page(), 2);
+
+        Assert.Equal(2, pages.Count);
+        Assert.All(pages, p => Assert.Contains("!(", p));
+    }
+
+    [Fact]
+    public void TextThatIsNotAJobPassesThrough()
+    {
+        Assert.Equal(new[] { "plain text" }, Convertors.Convert.doConversion("\0\0plain text", 2).ToArray());
+    }
+}
