@@ -21,7 +21,6 @@ using System.Windows.Media.Imaging;
 using JalvaVik;
 using JalvaVik.Extensions;
 using EvvoLor;
-using multivis;
 using PixelFormats = System.Windows.Media.PixelFormats;
 using SolidColorBrush = System.Windows.Media.SolidColorBrush;
 using Visibility = System.Windows.Visibility;

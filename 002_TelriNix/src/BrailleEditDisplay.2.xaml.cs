@@ -605,12 +605,12 @@ namespace TelriNix
                         // The silver header is sent once, ahead of all copies.
                         if (a_name == "Phoenix (silver)")
                         {
-                            ETEmboss.PrintHandler.SendStringToPrinter(pd.PrinterSettings.PrinterName, configMessage, "Phoenix Emboss Configurations");
+                            DalleRix.PrintHandler.SendStringToPrinter(pd.PrinterSettings.PrinterName, configMessage, "Phoenix Emboss Configurations");
                         }
                         // Each copy is sent as its own print job.
                         for (int i = 0; i < pd.PrinterSettings.Copies; i++)
                         {
-                            ETEmboss.PrintHandler.SendStringToPrinter(pd.PrinterSettings.PrinterName, message, "Enabling Emboss File");
+                            DalleRix.PrintHandler.SendStringToPrinter(pd.PrinterSettings.PrinterName, message, "Enabling Emboss File");
                         }
                     }
                 }

@@ -17,11 +17,7 @@ using System.Drawing.Text;
 using TelriNix.Properties;
 using System.Drawing.Drawing2D;
 using System.Windows.Automation.Peers;
-using BrailleDisplay;
-using BrailleCheck;
-using Emboss;
-using ADGV;
-using MouseEventHandler = BrailleDisplay.MouseEventHandler;
+using MouseEventHandler = TelriNix.BrailleDisplay.MouseEventHandler;
 
 namespace TelriNix
 {
@@ -65,7 +61,7 @@ namespace TelriNix
 			BrailleDisplayPanel.ImageMouseUp -= new MouseEventHandler(BrailleDisplayPanel_DrawPolygonMouseUp);
 			PolygonButton.IsChecked = false;
             PolygonButton1.Background = new SolidColorBrush(System.Windows.Media.Colors.White);
-			BrailleDisplayPanel.ImageMouseUp -= new MouseEventHandler(drawCurve_MouseMove);
+			BrailleDisplayPanel.ImageMouseMove -= new MouseEventHandler(drawCurve_MouseMove);
 			BrailleDisplayPanel.ImageMouseUp -= new MouseEventHandler(drawCurve_MouseUp);
 			CurveButton.IsChecked = false;
             CurveButton1.Background = new SolidColorBrush(System.Windows.Media.Colors.White);

@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Forms.Integration;
 using JalvaVik;
 using DalleRix;
-using WPFConvertors;
 using CyreRia;
 
 namespace TelriNix

@@ -168,12 +168,6 @@ namespace TelriNix
             set;
         }
 
-        protected CyreRia.BoundedStack<System.Drawing.Image> fillUndoStack
-        {
-            get;
-            set;
-        }
-
         /// <summary>
         /// Width of the pen used for the line preview in BrailleDisplayPanel_DrawLineMouseMove.
         /// </summary>

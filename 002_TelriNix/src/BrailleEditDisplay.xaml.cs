@@ -18,11 +18,8 @@ using System.Windows.Forms.Integration;
 using System.Linq;
 using Microsoft.Win32;
 using JalvaVik.Extensions;
-using ETImageProcessing;
-using ETConvertors;
 using size = System.Drawing.Size;
 using Point = System.Drawing.Point;
-using fbp = FirebirdHelpProvider.fbProg;
 
 namespace TelriNix
 {

@@ -10,7 +10,7 @@ using System.Windows.Media.Effects;
 
 using System.Windows.Forms.Integration;
 using System.Windows.Forms;
-using multiPicDisplay;
+using multipicdisplay;
 
 namespace TelriNix
 {
