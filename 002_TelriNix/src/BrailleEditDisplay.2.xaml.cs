@@ -342,7 +342,7 @@ namespace TelriNix
         /// </summary>
         protected string convert12_5Line(string a_line)
         {
-            char[] newSet = " a1b'k2l@cif/msp\"e3h9o6r^djg>ntq,*5<-u8v.%[$+x!&;:4\\0z7(_?w]#y)=".ToCharArray();
+            char[] newSet = BrailleDisplay.BrailleAscii.ToCharArray();
             System.Text.StringBuilder newString = new System.Text.StringBuilder();
             for (int i = 0; i < a_line.Length; i++)
             {
