@@ -45,10 +45,12 @@ public class EvvoLorTests
     [Fact]
     public void RecentFilesKeepFiveAndSurviveASave()
     {
+        // The library joins its folders with backslashes, which Linux keeps in the names, so they
+        // land beside the data folder; both lie in one temporary folder.
         string home = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(home);
+        Directory.CreateDirectory(Path.Combine(home, "data"));
         string old = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", home);
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(home, "data"));
         try
         {
             var library = new RecentFileLibrary();
