@@ -68,5 +68,9 @@ public class BrailleDisplayTests
 
         Assert.Equal(new Point(20, 15), reported);
         Assert.Equal(new Size(200, 200), panel.AutoScrollMinSize);
+
+        // Beside or below the page, the pointer is reported at the page's edge.
+        panel.Press(300, -6);
+        Assert.Equal(new Point(99, 0), reported);
     }
 }

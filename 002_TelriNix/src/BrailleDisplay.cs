@@ -95,10 +95,18 @@ namespace TelriNix
             ImageMouseUp?.Invoke(this, ToImage(e));
         }
 
+        /// <summary>
+        /// The pointer in Image pixels; a point beyond an edge of the image is reported at that edge.
+        /// </summary>
         private System.Windows.Forms.MouseEventArgs ToImage(System.Windows.Forms.MouseEventArgs e)
         {
-            return new System.Windows.Forms.MouseEventArgs(e.Button, e.Clicks,
-                (int)((e.X - this.AutoScrollPosition.X) / m_zoom), (int)((e.Y - this.AutoScrollPosition.Y) / m_zoom), e.Delta);
+            int x = (int)((e.X - this.AutoScrollPosition.X) / m_zoom), y = (int)((e.Y - this.AutoScrollPosition.Y) / m_zoom);
+            if (m_image != null)
+            {
+                x = Math.Max(0, Math.Min(x, m_image.Width - 1));
+                y = Math.Max(0, Math.Min(y, m_image.Height - 1));
+            }
+            return new System.Windows.Forms.MouseEventArgs(e.Button, e.Clicks, x, y, e.Delta);
         }
 
         /// <summary>
