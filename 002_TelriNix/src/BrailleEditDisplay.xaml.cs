@@ -629,17 +629,17 @@ namespace TelriNix
 				colorBitmap[e.X, e.Y].R == 0 && colorBitmap[e.X, e.Y].G
 				== 0 && colorBitmap[e.X, e.Y].B == 0)
 			{
-				// Odd coordinates are moved up to the next even value, for example x=7 becomes 8
+				// Odd coordinates are moved down to the dot's even pixel, for example x=7 becomes 6
 				// and x=6 stays 6. A 1×1 rectangle drawn with a 1-pixel pen then covers a 2×2
 				// block starting there.
-				g.DrawRectangle(new Pen(Brushes.LightGray, 1), e.X % 2 ==
-					0 ? e.X : e.X + 1, e.Y % 2 == 0 ? e.Y : e.Y + 1, 1, 1);
+				g.DrawRectangle(new Pen(Brushes.LightGray, 1), (e.X / 2) * 2,
+					(e.Y / 2) * 2, 1, 1);
 				erasing = true;
 			}
 			else
 			{
-				g.DrawRectangle(new Pen(Brushes.Black, 1), e.X % 2 ==
-					0 ? e.X : e.X + 1, e.Y % 2 == 0 ? e.Y : e.Y + 1, 1, 1);
+				g.DrawRectangle(new Pen(Brushes.Black, 1), (e.X / 2) * 2,
+					(e.Y / 2) * 2, 1, 1);
 				erasing = false;
 			}
 
@@ -651,13 +651,13 @@ namespace TelriNix
 			// the same dot colour.
 			if (erasing == true)
 			{
-				g1.DrawRectangle(new Pen(Brushes.LightGray, 1), e.X % 2
-					== 0 ? e.X : e.X + 1, e.Y % 2 == 0 ? e.Y : e.Y + 1, 1, 1);
+				g1.DrawRectangle(new Pen(Brushes.LightGray, 1), (e.X / 2) * 2,
+					(e.Y / 2) * 2, 1, 1);
 			}
 			else
 			{
-				g1.DrawRectangle(new Pen(Brushes.Black, 1), e.X % 2 == 0
-					? e.X : e.X + 1, e.Y % 2 == 0 ? e.Y : e.Y + 1, 1, 1);
+				g1.DrawRectangle(new Pen(Brushes.Black, 1), (e.X / 2) * 2,
+					(e.Y / 2) * 2, 1, 1);
 			}
 			g1.Dispose();
 			BrailleDisplayPanel.Invalidate();
