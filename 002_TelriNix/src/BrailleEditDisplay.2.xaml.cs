@@ -75,6 +75,7 @@ namespace TelriNix
         /// </summary>
         protected void ErasePolygonA()
         {
+            polypointcount = -1;
             this.BrailleDisplayPanel.ImageMouseDown += BrailleDisplayPanel_ErasePolygonMouseDown;
         }
 
@@ -128,6 +129,8 @@ namespace TelriNix
             if (e.Button == System.Windows.Forms.MouseButtons.Right)
             {
                 PushUndo();
+                // Removes the guide line from the last corner to the pointer before the fill.
+                this.RestoreBackup();
                 // FillPolygon needs an array holding only the used vertices, so entries 0 to
                 // polypointcount are copied into one of exactly that length.
                 System.Drawing.Point[] newPoints = new System.Drawing.Point[this.polypointcount + 1];
