@@ -718,8 +718,8 @@ namespace TelriNix
 				// Loading replaces the undo history, so the opened page is its only entry and undo
 				// cannot go back past it.
 				UndoStack.Clear();
-				PushUndo();
 				PreserveBackup();
+				PushUndo();
 			}
 		}
 

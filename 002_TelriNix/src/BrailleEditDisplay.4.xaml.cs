@@ -430,6 +430,7 @@ namespace TelriNix
                 System.Windows.MessageBox.Show("Please Copy or Cut an area first");
                 return;
             }
+            PreserveBackup();//PasteMouseDown restores from this snapshot
             // activate mouse event PASTE functions
             BrailleDisplayPanel.ImageMouseDown +=
               new BrailleDisplay.MouseEventHandler(PasteMouseDown);
@@ -752,12 +753,12 @@ namespace TelriNix
                 (mynewString[Page.SelectedIndex].Substring(8, (mynewString[Page.SelectedIndex].Length - 10)));
 
             BrailleDisplayPanel.Image = BrailleDisplay.InputToImage(mynewString[Page.SelectedIndex].Substring(8, (mynewString[Page.SelectedIndex].Length-10)));
-            // Clearing UndoStack keeps undo from reaching images made on another page. PushUndo
-            // then records SourceImage, and PreserveBackup stores the new page as the base for
-            // previews.
+            // Clearing UndoStack keeps undo from reaching images made on another page.
+            // PreserveBackup makes the new page SourceImage and the base for previews, and PushUndo
+            // then records it.
             UndoStack.Clear();
-            PushUndo();
             PreserveBackup();
+            PushUndo();
         }
 
         // Key binding for the custom fill window
