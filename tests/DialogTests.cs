@@ -110,15 +110,23 @@ public class DialogTests
     {
         using (var form = new labels())
         {
-            form.Show();
+            Control focused = null;
             form.DisableMouseClicks();
-            form.SixKeyEntry.Select();
+            form.Shown += (sender, e) =>
+            {
+                form.SixKeyEntry.Select();
+                form.LabelBox.Select();
+                Application.DoEvents();
+                focused = form.ActiveControl;
+                form.Close();
+            };
+            form.ShowDialog();
+            Assert.Same(form.SixKeyEntry, focused);
+
+            // Closed without OK, the dialog takes a typed label next time.
+            form.Show();
             form.LabelBox.Select();
             Application.DoEvents();
-            Assert.Same(form.SixKeyEntry, form.ActiveControl);
-
-            form.EnableMouseClicks();
-            form.LabelBox.Select();
             Assert.Same(form.LabelBox, form.ActiveControl);
             Assert.Null(form.AcceptButton);
             Assert.Equal(DialogResult.OK, form.OK_Button.DialogResult);

@@ -63,8 +63,9 @@ namespace TelriNix
 
         private void labels_FormClosed(object sender, FormClosedEventArgs e)
         {
-            // The pointer never stays hidden once the dialog is gone.
+            // Neither the hidden pointer nor six-key entry's focus rule outlives the dialog.
             ShowCursor();
+            EnableMouseClicks();
         }
 
         private void InitializeComponent()
