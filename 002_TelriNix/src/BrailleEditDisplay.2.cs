@@ -637,6 +637,9 @@ namespace TelriNix
 					// The converter's second argument is 1 for the one exact embosser name tested
 					// and 2 for every other accepted name.
 					mynewString = Convertors.Convert.doConversion(tmpstr, Convert.ToInt32(a_name == "Phoenix (silver)" ? 1 : 2));
+					// A page wider than 12 inches: the converter has shown why, and nothing is opened.
+					if (mynewString.Contains("Error"))
+						return;
 					// Drops 8 characters from the start and 2 from the end of the first page; a
 					// 30-character page keeps characters 8 to 27. This branch then returns without
 					// drawing the page.
