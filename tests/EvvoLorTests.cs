@@ -21,11 +21,14 @@ public class EvvoLorTests
     {
         var image = new Bitmap(3, 2);
         image.SetPixel(1, 1, Color.FromArgb(255, 10, 200, 30));
+        image.SetPixel(2, 0, Color.FromArgb(90, 40, 50, 60));
         Bitmap secret = Cryptography.EncryptImage(image);
         Bitmap back = Cryptography.DecryptImage(secret);
 
         Assert.NotEqual(image.GetPixel(1, 1), secret.GetPixel(1, 1));
         Assert.Equal(image.GetPixel(1, 1).ToArgb(), back.GetPixel(1, 1).ToArgb());
+        // Transparency survives the round trip.
+        Assert.Equal(image.GetPixel(2, 0).ToArgb(), back.GetPixel(2, 0).ToArgb());
     }
 
     [Fact]

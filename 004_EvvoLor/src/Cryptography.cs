@@ -73,7 +73,7 @@ namespace EvvoLor {
 		/// </summary>
 		/// <param name="a_sourceImage">The image to be decrypted.</param>
 		public static Bitmap DecryptImage(Bitmap a_sourceImage) {
-			EnhancedBitmap m_sourceImage = new EnhancedBitmap(new Bitmap(a_sourceImage));
+			EnhancedBitmap m_sourceImage = new EnhancedBitmap(a_sourceImage.Clone(new Rectangle(0, 0, a_sourceImage.Width, a_sourceImage.Height), System.Drawing.Imaging.PixelFormat.Format32bppArgb));
 
 			uint m = GenerateKey((uint)m_sourceImage.Width, 110, 100);
 			uint n = GenerateKey((uint)m_sourceImage.Height, 110, 100);
@@ -95,6 +95,7 @@ namespace EvvoLor {
 			for (int i = 0; i < m_sourceImage.Width; i++) {
 				for (int j = 0; j < m_sourceImage.Height; j++) {
 					m_colorData[i, j] = Color.FromArgb(
+						m_colorData[i, j].A,
 						m_colorData[i, j].R ^ m_colorCorrection[i, j, 0],
 						m_colorData[i, j].G ^ m_colorCorrection[i, j, 1],
 						m_colorData[i, j].B ^ m_colorCorrection[i, j, 2]);
