@@ -10,8 +10,14 @@ public class ConvertorsTests
     // One page 4 dots wide and 7 rows high: row 0 has dots in columns 0 and 3, the rest is blank.
     static string Page()
     {
-        var bytes = new List<byte> { 4, 0, 7, 0, 0, 0, 0, 0, 0, 0, 0 };
-        bytes.AddRange(new byte[] { 0x80, 1, 2, 0, 0x80, 1, 0, 2, 0x80, 12, 0, 0, 0xFF });
+        return Page(4, 0x80, 1, 2, 0, 0x80, 1, 0, 2, 0x80, 12, 0, 0, 0xFF);
+    }
+
+    // A page 7 rows high of the given width and raster data.
+    static string Page(byte width, params byte[] data)
+    {
+        var bytes = new List<byte> { width, 0, 7, 0, 0, 0, 0, 0, 0, 0, 0 };
+        bytes.AddRange(data);
         // Decoded the way the editor reads a .prn file.
         return Encoding.GetEncoding(1252).GetString(bytes.ToArray());
     }
@@ -22,6 +28,11 @@ public class ConvertorsTests
         List<string> pages = Convertors.Convert.doConversion(Marker + Page(), 2);
 
         Assert.Equal("\u001BFgg2\u001BT@" + "!(" + System.Environment.NewLine + "\x0c\x1a", Assert.Single(pages));
+
+        // Data that stops after row 0 leaves the other rows blank.
+        Assert.Contains("@!(" + System.Environment.NewLine, Convertors.Convert.doConversion(Marker + Page(4, 0x80, 1, 2, 0, 0x80, 1, 0, 2, 0xFF), 2)[0]);
+        // Dots only in the left half of a page 8 wide keep both of their cells.
+        Assert.Contains("@!(" + System.Environment.NewLine, Convertors.Convert.doConversion(Marker + Page(8, 0x80, 1, 2, 0, 0x80, 1, 0, 2, 0x80, 26, 0, 0, 0xFF), 2)[0]);
     }
 
     [Fact]
@@ -29,7 +40,8 @@ public class ConvertorsTests
     {
         string page = Convertors.Convert.doConversion(Marker + Page(), 1)[0];
 
-        Assert.Equal(new string(' ', 103) + "!(", page.Split('\r', '\n')[0].Substring(8));
+        // Two cells centred in the 108 of a line, less the 4 the converter holds back.
+        Assert.Equal(new string(' ', 49) + "!(", page.Split('\r', '\n')[0].Substring(8));
         Assert.EndsWith("\n\x1a", page);
     }
 

@@ -21,7 +21,7 @@ namespace Convertors
             // position zero.
             stringToConvert = stringToConvert.TrimStart('\0');
 
-            if (stringToConvert.StartsWith("\x1B\x04"))
+            if (stringToConvert.StartsWith("\x1B\x04", StringComparison.Ordinal))
             {
                 List<string> chunk = new List<string>();
                 int idx = 0;
@@ -29,10 +29,10 @@ namespace Convertors
                 {
                     // Pages are split on ESC 0x04 00 00 01; a bare ESC 0x04 is accepted as the
                     // first page start when no full marker exists.
-                    idx = stringToConvert.Substring(0).IndexOf("\x1B\x04\x00\x00\x01");
+                    idx = stringToConvert.Substring(0).IndexOf("\x1B\x04\x00\x00\x01", StringComparison.Ordinal);
                     if (idx == -1)
                     {
-                        idx = stringToConvert.Substring(0).IndexOf("\x1B\x04");
+                        idx = stringToConvert.Substring(0).IndexOf("\x1B\x04", StringComparison.Ordinal);
 
                         if (idx == -1)
                             break;
@@ -40,7 +40,7 @@ namespace Convertors
                     // Skipping two characters removes only ESC 0x04, so each chunk still begins
                     // with 00 00 01, which the Remove(0, 3) below drops.
                     stringToConvert = stringToConvert.Substring(idx + 2);
-                    idx = stringToConvert.Substring(0).IndexOf("\x1B\x04\x00\x00\x01");
+                    idx = stringToConvert.Substring(0).IndexOf("\x1B\x04\x00\x00\x01", StringComparison.Ordinal);
 
                     if (idx == -1)
                         break;
@@ -57,7 +57,7 @@ namespace Convertors
                     string ffRemoved = string.Empty;
                     // A single chunk that still starts with ESC 0x04 00 had no marker stripped by
                     // the split loop, so five characters are removed instead of three.
-                    if (chunk.Count == 1 && chunk[0].StartsWith("\x1b\x04\x00"))
+                    if (chunk.Count == 1 && chunk[0].StartsWith("\x1b\x04\x00", StringComparison.Ordinal))
                         ffRemoved = chunk[0].Remove(0, 5);
                     else
                         ffRemoved = chunk[c].Remove(0, 3);
@@ -74,8 +74,8 @@ namespace Convertors
 
                     byte[,] raster = new byte[x, y];
 
-                    // Any page over 12 inches aborts the whole job, and the result holds only
-                    // "Error" even if earlier pages were converted.
+                    // Any page over 12 inches ends the job: "Error" follows the pages already
+                    // converted.
                     if (((float)x / (float)resolution) > 12)
                     {
                         System.Windows.Forms.MessageBox.Show("Cannot convert this prn.\nThe form size is too large\nPaper width must be less than or equal to 12 inches\n" +
@@ -93,7 +93,8 @@ namespace Convertors
                     int index = 0;
                     int row = 0;
 
-                    while (row < y)
+                    // The data is decoded once; rows it does not reach stay blank.
+                    if (row < y)
                     {
                         for (int i = 0; i < image.Length; i++)
                         {
@@ -108,7 +109,7 @@ namespace Convertors
                             }
                             // 0x80 n a b repeats the pair a b n times, so each repeat advances the
                             // column by two.
-                            if (image[i] == 0x80)
+                            else if (image[i] == 0x80)
                             {
                                 for (int j = 0; j < image[i + 1]; j++)
                                 {
@@ -118,16 +119,21 @@ namespace Convertors
                                         row++;
                                     }
                                     raster[index++, row] = image[i + 2];
+                                    if (index >= x)
+                                    {
+                                        index = 0;
+                                        row++;
+                                    }
                                     raster[index++, row] = image[i + 3];
                                 }
                                 i += 4;
 
                                 // A 0x00 after a repeat starts a literal run that lasts until the
-                                // next 0x80 or 0xC0 byte.
-                                if (image[i] == 0x00)
+                                // next 0x80 or 0xC0 byte, or the end of the data.
+                                if (i < image.Length && image[i] == 0x00)
                                 {
                                     i += 2;
-                                    while (image[i] != 0x80 && image[i] != 0xC0)
+                                    while (i < image.Length && image[i] != 0x80 && image[i] != 0xC0)
                                     {
                                         if (index >= x)
                                         {
@@ -160,7 +166,7 @@ namespace Convertors
                     {
                         xStartFound = false;
                         xEndFound = false;
-                        for (int j = 0; j < x / 2; j++)
+                        for (int j = 0; j < x; j++)
                         {
                             byte startValue = raster[j, i];
                             byte endValue = raster[x - 1 - j, i];
@@ -207,9 +213,10 @@ namespace Convertors
                     int tabSpace = 0;
                     if ((xEnd - xStart < 215) && phoenixType == 1)
                     {
-                        // Centres the picture in the 216-dot width; for example 116 dots wide
-                        // gives 50 padding, and 46 spaces are written per line.
-                        tabSpace = (int)((216 - ((float)xEnd - (float)xStart)) / 2); 
+                        // Centres the picture in the 216-dot width, where a space is a cell two
+                        // dots wide; for example 116 dots wide gives 25 cells of padding, and 21
+                        // spaces are written per line.
+                        tabSpace = (int)((216 - ((float)xEnd - (float)xStart)) / 4); 
                     }
 
                     for (int i = 0; i < length; i += 3)
