@@ -65,10 +65,18 @@ public class JalvaVikTests
     {
         Color[,] source = Grid(5, 5, (x, y) => Gray(x == 2 && y == 2 ? 0 : 255));
 
-        // A dark dot grows to its 3x3 neighbourhood in Dilate and vanishes in Erode and Open.
-        AllPixels(Morphology.Dilate(source, StructuringElement.Square3x3), (x, y) => Gray(Math.Abs(x - 2) <= 1 && Math.Abs(y - 2) <= 1 ? 0 : 255));
-        AllPixels(Morphology.Erode(source, StructuringElement.Square3x3), (x, y) => Gray(255));
-        AllPixels(Morphology.Close(source, StructuringElement.Square3x3), (x, y) => source[x, y]);
+        // Erode keeps the smallest value under the element, so a dark dot grows to its 3x3
+        // neighbourhood; Dilate keeps the largest, so the dot vanishes; Open gives the dot back.
+        AllPixels(Morphology.Erode(source, StructuringElement.Square3x3), (x, y) => Gray(Math.Abs(x - 2) <= 1 && Math.Abs(y - 2) <= 1 ? 0 : 255));
+        AllPixels(Morphology.Dilate(source, StructuringElement.Square3x3), (x, y) => Gray(255));
+        AllPixels(Morphology.Open(source, StructuringElement.Square3x3), (x, y) => source[x, y]);
+        // A 1 by 3 element reaches along the second index only.
+        AllPixels(Morphology.Erode(source, new int[,] { { 1, 1, 1 } }), (x, y) => Gray(x == 2 && Math.Abs(y - 2) <= 1 ? 0 : 255));
+
+        ImageData red = Morphology.Erode(new ImageData(source), StructuringElement.Square3x3, ImageData.ColorChannel.RED);
+        Assert.Equal(Color.FromArgb(0, 255, 255).ToArgb(), red.GetData()[1, 3].ToArgb());
+        ImageData blue = Morphology.Dilate(new ImageData(source), StructuringElement.Square3x3, ImageData.ColorChannel.BLUE);
+        Assert.Equal(Color.FromArgb(0, 0, 255).ToArgb(), blue.GetData()[2, 2].ToArgb());
     }
 
     [Fact]

@@ -27,12 +27,12 @@ namespace JalvaVik.Filters.Morphology
             {
                 for (int j = 0; j <= a_color_data.GetUpperBound(1); j++)
                 {
-                    byte l_min_r = 0; byte l_min_g = 0; byte l_min_b = 0;
+                    byte l_min_r = 255; byte l_min_g = 255; byte l_min_b = 255;
 
                     // For a 3x3 element, the window runs over i-1..i+1.
                     for (int k = i - l_se_size.Width / 2; k <= i + l_se_size.Width / 2; k++)
                     {
-                        for (int l = j - l_se_size.Height / 2; l <= j + l_se_size.Width / 2; l++)
+                        for (int l = j - l_se_size.Height / 2; l <= j + l_se_size.Height / 2; l++)
                         {
                             // Window positions beyond the image edges are mapped back into the
                             // array through Modulus with the image dimension.
@@ -44,19 +44,19 @@ namespace JalvaVik.Filters.Morphology
                             int l_se_i = k - (i - l_se_size.Width / 2);
                             int l_se_j = l - (j - l_se_size.Height / 2);
 
-                            // Only element entries equal to exactly 1 take part. Any other value
-                            // leaves that neighbour out.
-                            if (a_structuring_element[l_se_i, l_se_j] == 1 && a_color_data[l_mod_i, l_mod_j].R > l_min_r)
+                            // Only element entries equal to exactly 1 take part, and the smallest
+                            // value under them is kept. Any other value leaves that neighbour out.
+                            if (a_structuring_element[l_se_i, l_se_j] == 1 && a_color_data[l_mod_i, l_mod_j].R < l_min_r)
                             {
                                 l_min_r = a_color_data[l_mod_i, l_mod_j].R;
                             }
 
-                            if (a_structuring_element[l_se_i, l_se_j] == 1 && a_color_data[l_mod_i, l_mod_j].G > l_min_g)
+                            if (a_structuring_element[l_se_i, l_se_j] == 1 && a_color_data[l_mod_i, l_mod_j].G < l_min_g)
                             {
                                 l_min_g = a_color_data[l_mod_i, l_mod_j].G;
                             }
 
-                            if (a_structuring_element[l_se_i, l_se_j] == 1 && a_color_data[l_mod_i, l_mod_j].B > l_min_b)
+                            if (a_structuring_element[l_se_i, l_se_j] == 1 && a_color_data[l_mod_i, l_mod_j].B < l_min_b)
                             {
                                 l_min_b = a_color_data[l_mod_i, l_mod_j].B;
                             }
@@ -85,11 +85,11 @@ namespace JalvaVik.Filters.Morphology
             {
                 for (int j = 0; j <= a_color_data.GetUpperBound(1); j++)
                 {
-                    byte l_min_r = 255; byte l_min_g = 255; byte l_min_b = 255;
+                    byte l_min_r = 0; byte l_min_g = 0; byte l_min_b = 0;
 
                     for (int k = i - l_se_size.Width / 2; k <= i + l_se_size.Width / 2; k++)
                     {
-                        for (int l = j - l_se_size.Height / 2; l <= j + l_se_size.Width / 2; l++)
+                        for (int l = j - l_se_size.Height / 2; l <= j + l_se_size.Height / 2; l++)
                         {
                             int l_mod_i = k.Modulus(a_color_data.GetUpperBound(0) + 1);
                             int l_mod_j = l.Modulus(a_color_data.GetUpperBound(1) + 1);
@@ -97,19 +97,19 @@ namespace JalvaVik.Filters.Morphology
                             int l_se_i = k - (i - l_se_size.Width / 2);
                             int l_se_j = l - (j - l_se_size.Height / 2);
 
-                            // Only element entries equal to 1 take part. The starting value of 255
-                            // is what remains if none do.
-                            if (a_structuring_element[l_se_i, l_se_j] == 1 && !(a_color_data[l_mod_i, l_mod_j].R > l_min_r))
+                            // Only element entries equal to 1 take part, and the largest value under
+                            // them is kept. The starting value of 0 is what remains if none do.
+                            if (a_structuring_element[l_se_i, l_se_j] == 1 && !(a_color_data[l_mod_i, l_mod_j].R < l_min_r))
                             {
                                 l_min_r = a_color_data[l_mod_i, l_mod_j].R;
                             }
 
-                            if (a_structuring_element[l_se_i, l_se_j] == 1 && !(a_color_data[l_mod_i, l_mod_j].G > l_min_g))
+                            if (a_structuring_element[l_se_i, l_se_j] == 1 && !(a_color_data[l_mod_i, l_mod_j].G < l_min_g))
                             {
                                 l_min_g = a_color_data[l_mod_i, l_mod_j].G;
                             }
 
-                            if (a_structuring_element[l_se_i, l_se_j] == 1 && !(a_color_data[l_mod_i, l_mod_j].B > l_min_b))
+                            if (a_structuring_element[l_se_i, l_se_j] == 1 && !(a_color_data[l_mod_i, l_mod_j].B < l_min_b))
                             {
                                 l_min_b = a_color_data[l_mod_i, l_mod_j].B;
                             }
@@ -165,11 +165,11 @@ namespace JalvaVik.Filters.Morphology
             {
                 for (int j = 0; j <= a_color_data.RawData.GetUpperBound(1); j++)
                 {
-                    byte l_min_r = 0; byte l_min_g = 0; byte l_min_b = 0;
+                    byte l_min_r = 255; byte l_min_g = 255; byte l_min_b = 255;
 
                     for (int k = i - l_se_size.Width / 2; k <= i + l_se_size.Width / 2; k++)
                     {
-                        for (int l = j - l_se_size.Height / 2; l <= j + l_se_size.Width / 2; l++)
+                        for (int l = j - l_se_size.Height / 2; l <= j + l_se_size.Height / 2; l++)
                         {
                             int l_mod_i = k.Modulus(a_color_data.RawData.GetUpperBound(0) + 1);
                             int l_mod_j = l.Modulus(a_color_data.RawData.GetUpperBound(1) + 1);
@@ -179,17 +179,17 @@ namespace JalvaVik.Filters.Morphology
 
                             // Channel indices 0, 1 and 2 of RawData are red, green and blue,
                             // matching the ColorChannel cases below.
-                            if (a_structuring_element[l_se_i, l_se_j] == 1 && a_color_data.RawData[l_mod_i, l_mod_j, 0] > l_min_r)
+                            if (a_structuring_element[l_se_i, l_se_j] == 1 && a_color_data.RawData[l_mod_i, l_mod_j, 0] < l_min_r)
                             {
                                 l_min_r = a_color_data.RawData[l_mod_i, l_mod_j, 0];
                             }
 
-                            if (a_structuring_element[l_se_i, l_se_j] == 1 && a_color_data.RawData[l_mod_i, l_mod_j, 1] > l_min_g)
+                            if (a_structuring_element[l_se_i, l_se_j] == 1 && a_color_data.RawData[l_mod_i, l_mod_j, 1] < l_min_g)
                             {
                                 l_min_g = a_color_data.RawData[l_mod_i, l_mod_j, 1];
                             }
 
-                            if (a_structuring_element[l_se_i, l_se_j] == 1 && a_color_data.RawData[l_mod_i, l_mod_j, 2] > l_min_b)
+                            if (a_structuring_element[l_se_i, l_se_j] == 1 && a_color_data.RawData[l_mod_i, l_mod_j, 2] < l_min_b)
                             {
                                 l_min_b = a_color_data.RawData[l_mod_i, l_mod_j, 2];
                             }
@@ -231,11 +231,11 @@ namespace JalvaVik.Filters.Morphology
             {
                 for (int j = 0; j <= a_color_data.RawData.GetUpperBound(1); j++)
                 {
-                    byte l_min_r = 255; byte l_min_g = 255; byte l_min_b = 255;
+                    byte l_min_r = 0; byte l_min_g = 0; byte l_min_b = 0;
 
                     for (int k = i - l_se_size.Width / 2; k <= i + l_se_size.Width / 2; k++)
                     {
-                        for (int l = j - l_se_size.Height / 2; l <= j + l_se_size.Width / 2; l++)
+                        for (int l = j - l_se_size.Height / 2; l <= j + l_se_size.Height / 2; l++)
                         {
                             int l_mod_i = k.Modulus(a_color_data.RawData.GetUpperBound(0) + 1);
                             int l_mod_j = l.Modulus(a_color_data.RawData.GetUpperBound(1) + 1);
@@ -243,17 +243,17 @@ namespace JalvaVik.Filters.Morphology
                             int l_se_i = k - (i - l_se_size.Width / 2);
                             int l_se_j = l - (j - l_se_size.Height / 2);
 
-                            if (a_structuring_element[l_se_i, l_se_j] == 1 && !(a_color_data.RawData[l_mod_i, l_mod_j, 0] > l_min_r))
+                            if (a_structuring_element[l_se_i, l_se_j] == 1 && !(a_color_data.RawData[l_mod_i, l_mod_j, 0] < l_min_r))
                             {
                                 l_min_r = a_color_data.RawData[l_mod_i, l_mod_j, 0];
                             }
 
-                            if (a_structuring_element[l_se_i, l_se_j] == 1 && !(a_color_data.RawData[l_mod_i, l_mod_j, 1] > l_min_g))
+                            if (a_structuring_element[l_se_i, l_se_j] == 1 && !(a_color_data.RawData[l_mod_i, l_mod_j, 1] < l_min_g))
                             {
                                 l_min_g = a_color_data.RawData[l_mod_i, l_mod_j, 1];
                             }
 
-                            if (a_structuring_element[l_se_i, l_se_j] == 1 && !(a_color_data.RawData[l_mod_i, l_mod_j, 2] > l_min_b))
+                            if (a_structuring_element[l_se_i, l_se_j] == 1 && !(a_color_data.RawData[l_mod_i, l_mod_j, 2] < l_min_b))
                             {
                                 l_min_b = a_color_data.RawData[l_mod_i, l_mod_j, 2];
                             }
