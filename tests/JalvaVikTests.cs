@@ -58,6 +58,8 @@ public class JalvaVikTests
         Color[,] source = Grid(4, 4, (x, y) => Gray(x == 1 && y == 2 ? 255 : 10));
 
         AllPixels(MedianFilter.RunFilter(source, 3), (x, y) => Gray(10));
+        // Every 3x3 window of a 3x3 grid holds all nine values, whose middle is 50.
+        AllPixels(MedianFilter.RunFilter(Grid(3, 3, (x, y) => Gray(10 + 10 * (3 * x + y))), 3), (x, y) => Gray(50));
     }
 
     [Fact]

@@ -63,23 +63,23 @@ namespace JalvaVik.Filters.Median
                     for (int k = 0; k < 256; k++) 
                     {
                         l_red_c += l_reds[k];
-                        // The threshold is floor(w*h/2). For a 3x3 aperture that is 4, so the
-                        // fourth-smallest of the 9 values is picked.
-                        if ((int)(l_aperture.Width * l_aperture.Height / 2.0) <= l_red_c && l_red) 
+                        // The running count must pass floor(w*h/2). For a 3x3 aperture that is 4,
+                        // so the fifth-smallest of the 9 values, the middle one, is picked.
+                        if ((int)(l_aperture.Width * l_aperture.Height / 2.0) < l_red_c && l_red) 
                         {
                             l_median_red = k;
                             l_red = false;
                         }
 
                         l_green_c += l_greens[k];
-                        if ((int)(l_aperture.Width * l_aperture.Height / 2.0) <= l_green_c && l_green) 
+                        if ((int)(l_aperture.Width * l_aperture.Height / 2.0) < l_green_c && l_green) 
                         {
                             l_median_green = k;
                             l_green = false;
                         }
 
                         l_blue_c += l_blues[k];
-                        if ((int)(l_aperture.Width * l_aperture.Height / 2.0) <= l_blue_c && l_blue) 
+                        if ((int)(l_aperture.Width * l_aperture.Height / 2.0) < l_blue_c && l_blue) 
                         {
                             l_median_blue = k;
                             l_blue = false;
