@@ -89,6 +89,12 @@ public class JalvaVikTests
         Color[,] result = StandardDeviation.RunFilter(source, 3);
         Assert.All(new[] { result[3, 3], result[0, 0] }, c => Assert.NotEqual(0, c.R));
         Assert.Equal(0, StandardDeviation.RunFilter(Grid(4, 4, (x, y) => Gray(90)), 3)[3, 3].R);
+
+        // Every window of a 3x3 grid holds one 90 and eight 0s: the mean is 10 and the sample
+        // deviation sqrt((80² + 8 * 10²) / 8) is 30.
+        Color[,] spot = Grid(3, 3, (x, y) => Gray(x == 1 && y == 1 ? 90 : 0));
+        AllPixels(StandardDeviation.RunFilter(spot, 3), (x, y) => Color.FromArgb(30, 30, 30));
+        AllPixels(StandardDeviation.RunFilterAsync(spot, 3), (x, y) => Color.FromArgb(30, 30, 30));
     }
 
     [Fact]

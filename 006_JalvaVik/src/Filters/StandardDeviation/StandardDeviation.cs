@@ -73,9 +73,9 @@ namespace JalvaVik.Filters.StandardDeviation
                     }
 
                     /* Results of the Standard Deviation calculation */
-                    double RCOS = (1.0 / ((KernelSize.Width * KernelSize.Height) - 1.0)) * Math.Pow(RCO, 0.5);
-                    double GCOS = (1.0 / ((KernelSize.Width * KernelSize.Height) - 1.0)) * Math.Pow(GCO, 0.5);
-                    double BCOS = (1.0 / ((KernelSize.Width * KernelSize.Height) - 1.0)) * Math.Pow(BCO, 0.5);
+                    double RCOS = Math.Pow(RCO / ((KernelSize.Width * KernelSize.Height) - 1.0), 0.5);
+                    double GCOS = Math.Pow(GCO / ((KernelSize.Width * KernelSize.Height) - 1.0), 0.5);
+                    double BCOS = Math.Pow(BCO / ((KernelSize.Width * KernelSize.Height) - 1.0), 0.5);
 
 
                     // Results above 255 are clamped before the byte cast.
@@ -138,9 +138,9 @@ namespace JalvaVik.Filters.StandardDeviation
                             }
 
                             /* Results of the Standard Deviation calculation */
-                            double RCOS = (1.0 / ((KernelSize.Width * KernelSize.Height) - 1.0)) * Math.Pow(RCO, 0.5);
-                            double GCOS = (1.0 / ((KernelSize.Width * KernelSize.Height) - 1.0)) * Math.Pow(GCO, 0.5);
-                            double BCOS = (1.0 / ((KernelSize.Width * KernelSize.Height) - 1.0)) * Math.Pow(BCO, 0.5);
+                            double RCOS = Math.Pow(RCO / ((KernelSize.Width * KernelSize.Height) - 1.0), 0.5);
+                            double GCOS = Math.Pow(GCO / ((KernelSize.Width * KernelSize.Height) - 1.0), 0.5);
+                            double BCOS = Math.Pow(BCO / ((KernelSize.Width * KernelSize.Height) - 1.0), 0.5);
 
 
                             ResultData[i, j] = Color.FromArgb(255, (byte)Math.Min(255.0, Math.Max(0.0, RCOS)), (byte)Math.Min(255.0, Math.Max(0.0, GCOS)), (byte)Math.Min(255.0, Math.Max(0.0, BCOS)));
