@@ -50,6 +50,7 @@ public class JalvaVikTests
         Assert.Equal(Color.Black.ToArgb(), PerPixelFilters.BlackAndWhite(Gray(99), 100).ToArgb());
         Assert.Equal(Gray(76).ToArgb(), PerPixelFilters.GrayScale(Color.Red, null).ToArgb());
         Assert.Equal(Color.FromArgb(255, 255, 238).ToArgb(), PerPixelFilters.SepiaTone(Color.White, null).ToArgb());
+        Assert.Equal(Gray(211).ToArgb(), PerPixelFilters.LogrithmicCompression(Gray(100), null).ToArgb());
     }
 
     [Fact]

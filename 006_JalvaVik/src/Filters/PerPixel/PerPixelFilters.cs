@@ -215,11 +215,13 @@ namespace JalvaVik.Filters.PerPixel
         /// </summary>
         public static Color LogrithmicCompression(Color a_input, object a_argument) 
         {
-            // The base defaults to 10.0, and a non-null argument must be a boxed double. For
-            // example, a channel of 100 in base 10 gives 2. Log of 0 is negative infinity, which
-            // the Max clamps to 0. The output is fully opaque.
+            // The base defaults to 10.0, and a non-null argument must be a boxed double. The log is
+            // scaled so that 255 stays 255: for example, a channel of 100 gives 2 in base 10, which
+            // becomes 211. Log of 0 is negative infinity, which the Max clamps to 0. The output is
+            // fully opaque.
             a_argument = a_argument ?? 10.0;
-            return Color.FromArgb((byte)Math.Min(255, Math.Max(0, Math.Log(a_input.R, (double)a_argument))), (byte)Math.Min(255, Math.Max(0, Math.Log(a_input.G, (double)a_argument))), (byte)Math.Min(255, Math.Max(0, Math.Log(a_input.B, (double)a_argument))));
+            double l_scale = 255 / Math.Log(255, (double)a_argument);
+            return Color.FromArgb((byte)Math.Min(255, Math.Max(0, l_scale * Math.Log(a_input.R, (double)a_argument))), (byte)Math.Min(255, Math.Max(0, l_scale * Math.Log(a_input.G, (double)a_argument))), (byte)Math.Min(255, Math.Max(0, l_scale * Math.Log(a_input.B, (double)a_argument))));
         }
     }
 }
