@@ -119,6 +119,11 @@ public class JalvaVikTests
         AllPixels(HistogramTools.StretchHistogram(source), (x, y) => Gray(x == 0 ? 0 : 255));
         ImageData blue = HistogramTools.StretchHistogram(new ImageData(source), ImageData.ColorChannel.BLUE);
         AllPixels(blue.GetData(), (x, y) => x == 0 ? Color.FromArgb(50, 50, 0) : Color.FromArgb(150, 150, 255));
+
+        // A channel with one value throughout keeps it.
+        Color[,] flatRed = Grid(2, 2, (x, y) => Color.FromArgb(90, 0, x * 51));
+        AllPixels(HistogramTools.StretchHistogram(flatRed), (x, y) => Color.FromArgb(90, 0, x * 255));
+        Assert.Equal(90, HistogramTools.StretchHistogram(new ImageData(flatRed), ImageData.ColorChannel.RED).RawData[1, 1, 0]);
     }
 
     [Fact]

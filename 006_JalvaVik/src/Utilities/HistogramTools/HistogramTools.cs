@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Drawing;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace JalvaVik.Utilities.HistogramTools
@@ -17,14 +18,15 @@ namespace JalvaVik.Utilities.HistogramTools
 
             int[] RedFrequencies = new int[256], GreenFrequencies = new int[256], BlueFrequencies = new int[256];
 
-            // First pass counts how many pixels hold each value 0..255 in each channel.
+            // First pass counts how many pixels hold each value 0..255 in each channel. The counts
+            // are shared by the parallel iterations, so each one is raised atomically.
             Parallel.For(0, a_image_data.GetUpperBound(0) + 1, (int x) =>
                 {
                     Parallel.For(0, a_image_data.GetUpperBound(1) + 1, (int y) =>
                         {
-                            RedFrequencies[a_image_data[x, y].R]++;
-                            GreenFrequencies[a_image_data[x, y].G]++;
-                            BlueFrequencies[a_image_data[x, y].B]++;
+                            Interlocked.Increment(ref RedFrequencies[a_image_data[x, y].R]);
+                            Interlocked.Increment(ref GreenFrequencies[a_image_data[x, y].G]);
+                            Interlocked.Increment(ref BlueFrequencies[a_image_data[x, y].B]);
                         });
                 });
 
@@ -73,9 +75,9 @@ namespace JalvaVik.Utilities.HistogramTools
             {
                 Parallel.For(0, a_image_data.RawData.GetUpperBound(1) + 1, (int y) =>
                 {
-                    RedFrequencies[a_image_data.RawData[x, y, (int)ImageData.ColorChannel.RED]]++;
-                    GreenFrequencies[a_image_data.RawData[x, y, (int)ImageData.ColorChannel.GREEN]]++;
-                    BlueFrequencies[a_image_data.RawData[x, y, (int)ImageData.ColorChannel.BLUE]]++;
+                    Interlocked.Increment(ref RedFrequencies[a_image_data.RawData[x, y, (int)ImageData.ColorChannel.RED]]);
+                    Interlocked.Increment(ref GreenFrequencies[a_image_data.RawData[x, y, (int)ImageData.ColorChannel.GREEN]]);
+                    Interlocked.Increment(ref BlueFrequencies[a_image_data.RawData[x, y, (int)ImageData.ColorChannel.BLUE]]);
                 });
             });
 
@@ -126,53 +128,59 @@ namespace JalvaVik.Utilities.HistogramTools
             // The minimum starts at 255 and the maximum at 0, so the first pixel seen replaces
             // both.
             int RedMin = 255, RedMax = 0, GreenMin = 255, GreenMax = 0, BlueMin = 255, BlueMax = 0;
+            // The parallel iterations share the bounds, so each check and update is made under
+            // one lock.
+            object MinMaxLock = new object();
 
             Parallel.For(0, a_image_data.GetUpperBound(0) + 1, (int x) =>
                 {
                     Parallel.For(0, a_image_data.GetUpperBound(1) + 1, (int y) =>
                         {
-                            if (a_image_data[x, y].R < RedMin)
+                            lock (MinMaxLock)
                             {
-                                RedMin = a_image_data[x, y].R;
-                            }
+                                if (a_image_data[x, y].R < RedMin)
+                                {
+                                    RedMin = a_image_data[x, y].R;
+                                }
 
-                            if (a_image_data[x, y].R > RedMax)
-                            {
-                                RedMax = a_image_data[x, y].R;
-                            }
+                                if (a_image_data[x, y].R > RedMax)
+                                {
+                                    RedMax = a_image_data[x, y].R;
+                                }
 
-                            if (a_image_data[x, y].G < GreenMin)
-                            {
-                                GreenMin = a_image_data[x, y].G;
-                            }
+                                if (a_image_data[x, y].G < GreenMin)
+                                {
+                                    GreenMin = a_image_data[x, y].G;
+                                }
 
-                            if (a_image_data[x, y].G > GreenMax)
-                            {
-                                GreenMax = a_image_data[x, y].G;
-                            }
+                                if (a_image_data[x, y].G > GreenMax)
+                                {
+                                    GreenMax = a_image_data[x, y].G;
+                                }
 
-                            if (a_image_data[x, y].B < BlueMin)
-                            {
-                                BlueMin = a_image_data[x, y].B;
-                            }
+                                if (a_image_data[x, y].B < BlueMin)
+                                {
+                                    BlueMin = a_image_data[x, y].B;
+                                }
 
-                            if (a_image_data[x, y].B > BlueMax)
-                            {
-                                BlueMax = a_image_data[x, y].B;
+                                if (a_image_data[x, y].B > BlueMax)
+                                {
+                                    BlueMax = a_image_data[x, y].B;
+                                }
                             }
                         });
                 });
 
             // Scale and offset of the line v*P + L. For min 50 and max 150, P=2.55 and L=-127.5,
-            // so 100 maps to 127.
-            double PRed = 255.0 / (RedMax - RedMin);
-            double LRed = -RedMin * (255.0 / (RedMax - RedMin));
+            // so 100 maps to 127. A channel with one value throughout keeps it.
+            double PRed = RedMax > RedMin ? 255.0 / (RedMax - RedMin) : 1.0;
+            double LRed = RedMax > RedMin ? -RedMin * (255.0 / (RedMax - RedMin)) : 0.0;
 
-            double PGreen = 255.0 / (GreenMax - GreenMin);
-            double LGreen = -GreenMin * (255.0 / (GreenMax - GreenMin));
+            double PGreen = GreenMax > GreenMin ? 255.0 / (GreenMax - GreenMin) : 1.0;
+            double LGreen = GreenMax > GreenMin ? -GreenMin * (255.0 / (GreenMax - GreenMin)) : 0.0;
 
-            double PBlue = 255.0 / (BlueMax - BlueMin);
-            double LBlue = -BlueMin * (255.0 / (BlueMax - BlueMin));
+            double PBlue = BlueMax > BlueMin ? 255.0 / (BlueMax - BlueMin) : 1.0;
+            double LBlue = BlueMax > BlueMin ? -BlueMin * (255.0 / (BlueMax - BlueMin)) : 0.0;
 
             Parallel.For(0, a_image_data.GetUpperBound(0) + 1, (int x) =>
                 {
@@ -199,52 +207,57 @@ namespace JalvaVik.Utilities.HistogramTools
             ImageData ResultData = new ImageData(a_image_data.GetData());
 
             int RedMin = 255, RedMax = 0, GreenMin = 255, GreenMax = 0, BlueMin = 255, BlueMax = 0;
+            // As above, the bounds are checked and updated under one lock.
+            object MinMaxLock = new object();
 
             Parallel.For(0, a_image_data.RawData.GetUpperBound(0) + 1, (int x) =>
             {
                 Parallel.For(0, a_image_data.RawData.GetUpperBound(1) + 1, (int y) =>
                 {
-                    if (a_image_data.RawData[x, y, (int)ImageData.ColorChannel.RED] < RedMin)
+                    lock (MinMaxLock)
                     {
-                        RedMin = a_image_data.RawData[x, y, (int)ImageData.ColorChannel.RED];
-                    }
+                        if (a_image_data.RawData[x, y, (int)ImageData.ColorChannel.RED] < RedMin)
+                        {
+                            RedMin = a_image_data.RawData[x, y, (int)ImageData.ColorChannel.RED];
+                        }
 
-                    if (a_image_data.RawData[x, y, (int)ImageData.ColorChannel.RED] > RedMax)
-                    {
-                        RedMax = a_image_data.RawData[x, y, (int)ImageData.ColorChannel.RED];
-                    }
+                        if (a_image_data.RawData[x, y, (int)ImageData.ColorChannel.RED] > RedMax)
+                        {
+                            RedMax = a_image_data.RawData[x, y, (int)ImageData.ColorChannel.RED];
+                        }
 
-                    if (a_image_data.RawData[x, y, (int)ImageData.ColorChannel.GREEN] < GreenMin)
-                    {
-                        GreenMin = a_image_data.RawData[x, y, (int)ImageData.ColorChannel.GREEN];
-                    }
+                        if (a_image_data.RawData[x, y, (int)ImageData.ColorChannel.GREEN] < GreenMin)
+                        {
+                            GreenMin = a_image_data.RawData[x, y, (int)ImageData.ColorChannel.GREEN];
+                        }
 
-                    if (a_image_data.RawData[x, y, (int)ImageData.ColorChannel.GREEN] > GreenMax)
-                    {
-                        GreenMax = a_image_data.RawData[x, y, (int)ImageData.ColorChannel.GREEN];
-                    }
+                        if (a_image_data.RawData[x, y, (int)ImageData.ColorChannel.GREEN] > GreenMax)
+                        {
+                            GreenMax = a_image_data.RawData[x, y, (int)ImageData.ColorChannel.GREEN];
+                        }
 
-                    if (a_image_data.RawData[x, y, (int)ImageData.ColorChannel.BLUE] < BlueMin)
-                    {
-                        BlueMin = a_image_data.RawData[x, y, (int)ImageData.ColorChannel.BLUE];
-                    }
+                        if (a_image_data.RawData[x, y, (int)ImageData.ColorChannel.BLUE] < BlueMin)
+                        {
+                            BlueMin = a_image_data.RawData[x, y, (int)ImageData.ColorChannel.BLUE];
+                        }
 
-                    if (a_image_data.RawData[x, y, (int)ImageData.ColorChannel.BLUE] > BlueMax)
-                    {
-                        BlueMax = a_image_data.RawData[x, y, (int)ImageData.ColorChannel.BLUE];
+                        if (a_image_data.RawData[x, y, (int)ImageData.ColorChannel.BLUE] > BlueMax)
+                        {
+                            BlueMax = a_image_data.RawData[x, y, (int)ImageData.ColorChannel.BLUE];
+                        }
                     }
                 });
             });
 
             // Scale and offset are found for every channel even though only one is used below.
-            double PRed = 255.0 / (RedMax - RedMin);
-            double LRed = -RedMin * (255.0 / (RedMax - RedMin));
+            double PRed = RedMax > RedMin ? 255.0 / (RedMax - RedMin) : 1.0;
+            double LRed = RedMax > RedMin ? -RedMin * (255.0 / (RedMax - RedMin)) : 0.0;
 
-            double PGreen = 255.0 / (GreenMax - GreenMin);
-            double LGreen = -GreenMin * (255.0 / (GreenMax - GreenMin));
+            double PGreen = GreenMax > GreenMin ? 255.0 / (GreenMax - GreenMin) : 1.0;
+            double LGreen = GreenMax > GreenMin ? -GreenMin * (255.0 / (GreenMax - GreenMin)) : 0.0;
 
-            double PBlue = 255.0 / (BlueMax - BlueMin);
-            double LBlue = -BlueMin * (255.0 / (BlueMax - BlueMin));
+            double PBlue = BlueMax > BlueMin ? 255.0 / (BlueMax - BlueMin) : 1.0;
+            double LBlue = BlueMax > BlueMin ? -BlueMin * (255.0 / (BlueMax - BlueMin)) : 0.0;
 
             Parallel.For(0, a_image_data.RawData.GetUpperBound(0) + 1, (int x) =>
             {
