@@ -159,9 +159,9 @@ namespace JalvaVik.Extensions
                     }
 
                     width = desired_width;
-                    // Truncated toward zero, so a very wide image can produce a height of 0, which
-                    // the Bitmap constructor rejects.
-                    height = (int)(desired_width * ((double)a_source_image.Height / (double)a_source_image.Width));
+                    // Truncated toward zero, but at least 1, so a very wide image still gives a
+                    // bitmap the constructor accepts.
+                    height = Math.Max(1, (int)(desired_width * ((double)a_source_image.Height / (double)a_source_image.Width)));
                 }
                 else
                 {
@@ -173,7 +173,7 @@ namespace JalvaVik.Extensions
                     }
 
                     height = desired_height;
-                    width = (int)(desired_height * ((double)a_source_image.Width / (double)a_source_image.Height));
+                    width = Math.Max(1, (int)(desired_height * ((double)a_source_image.Width / (double)a_source_image.Height)));
                 }
 
                 return new Bitmap(a_source_image, new Size(width, height));

@@ -92,14 +92,16 @@ namespace JalvaVik.Extensions
 
             if (a_source_image != null)
             {
-                Bitmap Result = new Bitmap(a_source_image.PixelWidth, a_source_image.PixelHeight);
-                Result.SetData(a_source_image.GetData());
-                Result = Result.Resize(a_width, a_height);
+                Bitmap Source = new Bitmap(a_source_image.PixelWidth, a_source_image.PixelHeight);
+                Source.SetData(a_source_image.GetData());
+                Bitmap Result = Source.Resize(a_width, a_height);
+                Source.Dispose();
 
                 // Keeps the source's DPI, pixel format and palette. SetData then assumes that this
                 // format has 4 bytes per pixel.
                 WriteableBitmap NewWBM = new WriteableBitmap(Result.Width, Result.Height, a_source_image.DpiX, a_source_image.DpiY, a_source_image.Format, a_source_image.Palette);
                 NewWBM.SetData(Result.GetData());
+                Result.Dispose();
 
                 return NewWBM;
             }

@@ -79,7 +79,7 @@ namespace JalvaVik.Filters.Convolution
                         Point3D l_colour_sum = new Point3D(0, 0, 0);
                         for (int k = i - l_kernel_size.Width / 2; k <= i + l_kernel_size.Width / 2; k++)
                         {
-                            for (int l = j - l_kernel_size.Height / 2; l <= j + l_kernel_size.Width / 2; l++) 
+                            for (int l = j - l_kernel_size.Height / 2; l <= j + l_kernel_size.Height / 2; l++) 
                             {
                                 int l_mod_i = k.Modulus(a_color_data.GetUpperBound(0) + 1);
                                 int l_mod_j = l.Modulus(a_color_data.GetUpperBound(1) + 1);
@@ -135,7 +135,7 @@ namespace JalvaVik.Filters.Convolution
                         Point3D colourSum = new Point3D(0, 0, 0);
                         for (int kx = x - KernelSize.Width / 2; kx <= x + KernelSize.Width / 2; kx++)
                         {
-                            for (int ky = y - KernelSize.Height / 2; ky <= y + KernelSize.Width / 2; ky++)
+                            for (int ky = y - KernelSize.Height / 2; ky <= y + KernelSize.Height / 2; ky++)
                             {
                                 int modx = kx.Modulus(a_color_data.GetUpperBound(0) + 1);
                                 int mody = ky.Modulus(a_color_data.GetUpperBound(1) + 1);
@@ -185,7 +185,7 @@ namespace JalvaVik.Filters.Convolution
                         Point3D colourSum = new Point3D(0, 0, 0);
                         for (int kx = x - KernelSize.Width / 2; kx <= x + KernelSize.Width / 2; kx++)
                         {
-                            for (int ky = y - KernelSize.Height / 2; ky <= y + KernelSize.Width / 2; ky++)
+                            for (int ky = y - KernelSize.Height / 2; ky <= y + KernelSize.Height / 2; ky++)
                             {
                                 int modx = kx.Modulus(a_color_data.RawData.GetUpperBound(0) + 1);
                                 int mody = ky.Modulus(a_color_data.RawData.GetUpperBound(1) + 1);
