@@ -175,7 +175,6 @@ namespace TelriNix
                 Graphics g = Graphics.FromImage(this.BrailleDisplayPanel.Image);
                 g.DrawLine(new Pen(System.Drawing.Brushes.Black, 2), polypoints[polypointcount], new System.Drawing.Point(e.X, e.Y));
                 g.Dispose();
-                polypoints[++polypointcount] = new System.Drawing.Point(e.X, e.Y);
                 PreserveBackup();
                 this.BrailleDisplayPanel.Invalidate();
                 g = Graphics.FromImage(bdp.Image);

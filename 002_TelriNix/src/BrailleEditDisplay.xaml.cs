@@ -577,7 +577,6 @@ namespace TelriNix
 				Graphics g = Graphics.FromImage(BrailleDisplayPanel.Image);
 				g.DrawLine(p1, polypoints[polypointcount], new Point(e.X, e.Y));
 				g.Dispose();
-				polypoints[++polypointcount] = new Point(e.X, e.Y);
 				BrailleDisplayPanel.Invalidate();
 
 				Graphics g1 = Graphics.FromImage(bdp.Image);
