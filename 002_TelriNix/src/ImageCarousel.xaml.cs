@@ -28,7 +28,8 @@ namespace TelriNix
         /// </summary>
         public List<Image> Children { get; protected set; }
         /// <summary>
-        /// Returns null until the first Select call sets SelectedIndex.
+        /// Returns null while nothing is selected: before the first Select call, and after the
+        /// selected image is removed.
         /// </summary>
         public UIElement SelectedElement { get { if (SelectedIndex == null) return null; return Children[SelectedIndex.Value]; } }
 
@@ -96,6 +97,10 @@ namespace TelriNix
             int tmp_index = this.Children.IndexOf(a_image);
             this.Children.RemoveAt(tmp_index);
             this.ImageStack.Children.RemoveAt(tmp_index);
+            // Removing the selected image clears the selection; removing one before it moves the
+            // index back with its image.
+            if (this.SelectedIndex == tmp_index) this.SelectedIndex = null;
+            else if (this.SelectedIndex > tmp_index) this.SelectedIndex--;
         }
         /// <summary>
         /// Removes an Item from the Carousel by index
@@ -105,6 +110,8 @@ namespace TelriNix
         {
             this.Children.RemoveAt(a_index);
             this.ImageStack.Children.RemoveAt(a_index);
+            if (this.SelectedIndex == a_index) this.SelectedIndex = null;
+            else if (this.SelectedIndex > a_index) this.SelectedIndex--;
         }
 
         public void SetOrientation(Orientation a_orientation)
@@ -135,7 +142,7 @@ namespace TelriNix
             this.SelectedIndex = tmp_index;
             this.Children[this.SelectedIndex.Value].Effect = new DropShadowEffect
             {
-                Color = Colors.CornflowerBlue,
+                Color = SelectionColor,
                 BlurRadius = 5,
                 Direction = 45,
                 ShadowDepth = 10,
