@@ -20,24 +20,34 @@ public class DialogTests
     {
         resizeForm.paperSize = new System.Windows.Point(11.5, 11);
         resizeForm.DPISetting = 20;
-        using (var form = new resizeForm("Phoenix (gold)"))
+        // The paper sizes read the same where ',' is the decimal separator.
+        var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
         {
-            var paper = (ComboBox)form.Controls["paperSizes"];
-            var resolution = (ComboBox)form.Controls["resolution"];
-            Assert.Equal(new[] { "Recommended", "20.00", "25.00", "17.00", "12.50" }, resolution.Items.Cast<string>());
-            Assert.NotNull(form.Icon);
+            using (var form = new resizeForm("Phoenix (gold)"))
+            {
+                var paper = (ComboBox)form.Controls["paperSizes"];
+                var resolution = (ComboBox)form.Controls["resolution"];
+                Assert.Equal(new[] { "Recommended", "20.00", "25.00", "17.00", "12.50" }, resolution.Items.Cast<string>());
+                Assert.NotNull(form.Icon);
 
-            form.Show();
-            Application.DoEvents();
-            Assert.Equal("11.5 X 11.0", paper.SelectedItem);
-            Assert.Equal("Recommended", resolution.SelectedItem);
-            Assert.Equal(new System.Windows.Point(216, 216), resizeForm.EmbossableArea);
+                form.Show();
+                Application.DoEvents();
+                Assert.Equal("11.5 X 11.0", paper.SelectedItem);
+                Assert.Equal("Recommended", resolution.SelectedItem);
+                Assert.Equal(new System.Windows.Point(216, 216), resizeForm.EmbossableArea);
 
-            paper.SelectedItem = "8.5 X 11.0";
-            resolution.SelectedItem = "12.50";
-            Assert.Equal(new System.Windows.Point(96, 135), resizeForm.EmbossableArea);
-            Assert.Equal(12.5, resizeForm.DPISetting);
-            Assert.Equal(new System.Windows.Point(8.5, 11), resizeForm.paperSize);
+                paper.SelectedItem = "8.5 X 11.0";
+                resolution.SelectedItem = "12.50";
+                Assert.Equal(new System.Windows.Point(96, 135), resizeForm.EmbossableArea);
+                Assert.Equal(12.5, resizeForm.DPISetting);
+                Assert.Equal(new System.Windows.Point(8.5, 11), resizeForm.paperSize);
+            }
+        }
+        finally
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
         }
     }
 

@@ -203,9 +203,9 @@ namespace TelriNix
 		}
 
 		/// <summary>
-		/// Parses "W X H" in inches, trims 0.7 from the width and 0.2 from the height, and scales
-		/// by DPISetting. The width is rounded down to a multiple of 2 and the height to a multiple
-		/// of 3. Example: 8.5 X 11 at 12.5 DPI gives 7.8×12.5 = 97.5, then 96 wide, and 10.8×12.5 =
+		/// Parses "W X H" in inches, written with '.' under any culture, trims 0.7 from the width and
+		/// 0.2 from the height, and scales by DPISetting. The width is rounded down to a multiple of
+		/// 2 and the height to a multiple of 3. Example: 8.5 X 11 at 12.5 DPI gives 7.8×12.5 = 97.5, then 96 wide, and 10.8×12.5 =
 		/// 135 high.
 		/// </summary>
 		private void paperSetting()
@@ -213,9 +213,9 @@ namespace TelriNix
 			try
 			{
 				string[] size = this.paperSizes.SelectedItem.ToString().Split(new string[] {" X "}, StringSplitOptions.None);
-				paperSize = new Point(Convert.ToDouble(size[0]), Convert.ToDouble(size[1]));
-				double width = (Convert.ToDouble(size[0]) - 0.7) * DPISetting;
-				double height = (Convert.ToDouble(size[1]) - 0.2) * DPISetting;
+				paperSize = new Point(Convert.ToDouble(size[0], System.Globalization.CultureInfo.InvariantCulture), Convert.ToDouble(size[1], System.Globalization.CultureInfo.InvariantCulture));
+				double width = (Convert.ToDouble(size[0], System.Globalization.CultureInfo.InvariantCulture) - 0.7) * DPISetting;
+				double height = (Convert.ToDouble(size[1], System.Globalization.CultureInfo.InvariantCulture) - 0.2) * DPISetting;
 				width = width - width % 2;
 				height = height - height % 3;
 				EmbossableArea = new Point(width, height);
