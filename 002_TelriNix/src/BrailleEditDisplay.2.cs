@@ -327,6 +327,11 @@ namespace TelriNix
 			SixKeyEntrySelected = true;
 			GetLabel.LabelBox.Font = new Font("ETC", 14f, System.Drawing.FontStyle.Regular);
 			GetLabel.SixKeyEntry.Select();
+			// Detaching first keeps a second selection of six-key mode from running each handler
+			// twice.
+			GetLabel.SixKeyEntry.KeyPress -= SixkeyKeypress;
+			GetLabel.SixKeyEntry.KeyDown -= SixkeyKeydown;
+			GetLabel.SixKeyEntry.KeyUp -= SixkeyKeyup;
 			GetLabel.SixKeyEntry.KeyPress += SixkeyKeypress;
 			GetLabel.SixKeyEntry.KeyDown += SixkeyKeydown;
 			GetLabel.SixKeyEntry.KeyUp += SixkeyKeyup;
@@ -675,14 +680,15 @@ namespace TelriNix
 					string[] setup = lines1[0].Split(',');
 					if (setup.Length != 0)
 					{
-						DPISetting = Convert.ToDouble(setup[1], ui);
+						double dpi = Convert.ToDouble(setup[1], ui);
 						// Above 17, a printer whose name lacks the required word is refused and
-						// the file is not loaded.
-						if (a_name.Contains("Phoenix") == false && DPISetting > 17)
+						// the file is not loaded, so the page keeps its DPI.
+						if (a_name.Contains("Phoenix") == false && dpi > 17)
 						{
 							MessageBox.Show("You cannot emboss High resolutions on a " + a_name);
 							return;
 						}
+						DPISetting = dpi;
 					}
 					lines1[0] = lines1[0];
 					if (setup.Length > 2)
@@ -839,10 +845,10 @@ namespace TelriNix
 					thisybytes = ((Bitmap)BrailleDisplay.FromRowsAndColumns(BrailleDisplayPanel.Image)).GetData().ToDots(128);
 					string EETstr = ConvertToAscii(thisybytes);
 					string setupstr = "settings,";
-					// DPI and page size use the "." culture so Open_Click can parse them back with
-					// the same rule.
+					// DPI, page size and dot intensity use the "." culture so Open_Click can parse
+					// them back with the same rule.
 					setupstr = setupstr + DPISetting.ToString(ui) + ",";
-					setupstr = setupstr + FormSize.X.ToString(ui) + "," + FormSize.Y.ToString(ui) + "," + HighDefinitionGraphicsMode.ToString() + "," + dotintensity.ToString() + "\r\n";
+					setupstr = setupstr + FormSize.X.ToString(ui) + "," + FormSize.Y.ToString(ui) + "," + HighDefinitionGraphicsMode.ToString() + "," + dotintensity.ToString(ui) + "\r\n";
 					string dots = "\r\n[DOTS]";
 					string userdots = null;
 					IFormatter formatter = new BinaryFormatter();
@@ -859,6 +865,7 @@ namespace TelriNix
 					tr.Write(Cryptography.EncryptString(writestr));
 					string[] lines = EETstr.Split('\n');
 					tr.Close();
+					filechanged = false;
 				}
 			}
 			else
@@ -879,9 +886,7 @@ namespace TelriNix
 				MessageBoxButtons buttons = MessageBoxButtons.YesNo;
 				if (MessageBox.Show("Save File First?", "Save?", buttons, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == System.Windows.Forms.DialogResult.Yes)
 				{
-					// The changed flag is cleared when the user answers yes, before the save
-					// dialog opens.
-					filechanged = false;
+					// Save_Click clears the changed flag once the file is written.
 					System.Windows.RoutedEventArgs rr = new System.Windows.RoutedEventArgs();
 					Save_Click(sender, rr);
 				}
