@@ -177,6 +177,8 @@ namespace TelriNix
                 else // otherwise set the object in de clipboard
                 {
                     System.Windows.Clipboard.SetDataObject(SelectImage);
+                    // Only this selection goes to the clipboard; the next plain copy does not.
+                    clipboard_select = false;
                 }
                 // restore grid if grid was on, otherwise restore the image
                 if (grid_is_on)
@@ -409,8 +411,10 @@ namespace TelriNix
                         // transfor bmp data image from clipboard to enc data file
                         enc.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(System.Windows.Clipboard.GetImage()));
                         enc.Save(stream);
-                        // create a clipboard image with bit map format from stream
-                        SelectImage = new SD.Bitmap(stream);
+                        // create a clipboard image with bit map format from stream; the copy no
+                        // longer needs the stream, which closes here
+                        using (SD.Bitmap streamed = new SD.Bitmap(stream))
+                            SelectImage = new SD.Bitmap(streamed);
                     }
                 }
                 catch (System.SystemException)
@@ -593,13 +597,14 @@ namespace TelriNix
         /// <param name="e"></param>
         protected void UndoButton_Click(Object sender, RoutedEventArgs e)
         {
-            // The current image goes onto RedoStack first. Outside fill mode the previous image
-            // comes from UndoStack; in fill mode it comes from fillUndoStack instead, and when
-            // that stack is empty SourceImage stays as it is. The outer check is on UndoStack in
-            // both modes.
-            if (UndoStack.Count > 0)
+            // Outside fill mode the current image goes onto RedoStack and the previous image comes
+            // from UndoStack; in fill mode the previous image comes from fillUndoStack instead,
+            // and fill canvases never reach the page's RedoStack. The check is on the stack that
+            // is popped.
+            if ((fillActive ? fillUndoStack : UndoStack).Count > 0)
             {
-                RedoStack.Push((SD.Image) SourceImage.Clone());
+                if (!fillActive)
+                    RedoStack.Push((SD.Image) SourceImage.Clone());
             
 
                 if (!fillActive)
@@ -859,6 +864,8 @@ namespace TelriNix
             SD.Bitmap customImage = (SD.Bitmap)SD.Image.FromFile(path + "\\" + customForm.fileNames.SelectedItem,true);
             texture = new SD.TextureBrush(customImage);
             texture.WrapMode = System.Drawing.Drawing2D.WrapMode.Tile;
+            // The brush holds its own copy, so the file is released for a later save.
+            customImage.Dispose();
             FillButton1.ToolTip = "Fill On";
             FillSelected = true;
             FillButton1.Background = new System.Windows.Media.SolidColorBrush(
