@@ -112,13 +112,15 @@ namespace TelriNix
         protected void BrailleDisplayPanel_ErasePolygonMouseMove(object sender, System.Windows.Forms.MouseEventArgs e)
         {
             this.RestoreBackup();
+            Pen guidePen = new Pen(System.Drawing.Brushes.Black, 2);
             Graphics g = Graphics.FromImage(this.BrailleDisplayPanel.Image);
-            g.DrawLine(new Pen(System.Drawing.Brushes.Black, 2), polypoints[polypointcount], new System.Drawing.Point(e.X, e.Y));
+            g.DrawLine(guidePen, polypoints[polypointcount], new System.Drawing.Point(e.X, e.Y));
             g.Dispose();
             this.BrailleDisplayPanel.Invalidate();
             g = Graphics.FromImage(bdp.Image);
-            g.DrawLine(new Pen(System.Drawing.Brushes.Black, 2), polypoints[polypointcount], new System.Drawing.Point(e.X, e.Y));
+            g.DrawLine(guidePen, polypoints[polypointcount], new System.Drawing.Point(e.X, e.Y));
             g.Dispose();
+            guidePen.Dispose();
             bdp.Invalidate();
 
         }
@@ -309,6 +311,8 @@ namespace TelriNix
                     {
                         for (int cellcol = coli; cellcol < coli + 2; cellcol++)
                         {
+                            // A cell that runs past the array edge keeps the dots it has; the
+                            // positions beyond the edge stay blank.
                             if(cellrow <= a_braille_data.GetUpperBound(1) && cellcol <= a_braille_data.GetUpperBound(0))
                             {
                                 if (a_braille_data[cellcol, cellrow])
@@ -318,12 +322,6 @@ namespace TelriNix
                                     // bottom-right gives 1 + 32 = 33.
                                     toconvert += (int)Math.Pow(2, cellrow - rowi + (cellcol - coli) * 3);
                                 }
-                            }
-                            else
-                            {
-                                // A cell that runs past the array edge is reset to 0 at that
-                                // point.
-                                toconvert = 0;
                             }
                         }
                     }

@@ -859,11 +859,12 @@ namespace TelriNix
                 return;
             }
             // Rebuilds the grid at the new size and shows it, so a size change turns the grid on
-            // even if it was off.
+            // even if it was off, and ticks GridOnOff.
             grid_off();
             create_grid();
             grid_on();
             grid_is_on = true;
+            GridOnOff.IsChecked = true;
         }
 
 
@@ -978,6 +979,7 @@ namespace TelriNix
             // so the grid-free drawing matches the shown one.
             BdpGraphics.DrawLine(x, this.OriginPoint, new System.Drawing.Point(e.X, e.Y));
             BdpGraphics.Dispose();
+            x.Dispose();
             bdp.Invalidate();
 
             BrailleDisplayPanel.Invalidate();

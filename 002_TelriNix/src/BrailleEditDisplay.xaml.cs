@@ -117,6 +117,9 @@ namespace TelriNix
 				, (int)(CircleCenter.Value.Y - radDouble),
 				(int)(radDouble * 2), (int)(radDouble * 2));
 			g1.Dispose();
+			p.Dispose();
+			diag_cross.Dispose();
+			p1.Dispose();
 			bdp.Invalidate();
 			BrailleDisplayPanel.Invalidate();
 		}
@@ -491,6 +494,7 @@ namespace TelriNix
 			Graphics g1 = Graphics.FromImage(bdp.Image);
 			g1.DrawLine(p1, polypoints[polypointcount], new Point(e.X, e.Y));
 			g1.Dispose();
+			p1.Dispose();
 			bdp.Invalidate();
 			BrailleDisplayPanel.Invalidate();
 		}
@@ -533,8 +537,8 @@ namespace TelriNix
 					{
 						g.DrawPolygon(p1, point);
 					}
-					g.Dispose();
 				}
+				g.Dispose();
 				g2 = Graphics.FromImage(bdp.Image);
 				if (FillSelected == true)
 				{
@@ -543,8 +547,8 @@ namespace TelriNix
 					{
 						g2.DrawPolygon(p1, point);
 					}
-					g2.Dispose();
 				}
+				g2.Dispose();
 				bdp.Invalidate();
 				BrailleDisplayPanel.Invalidate();
 				// Unhooks the move and up handlers before re-arming, so the next polygon starts
@@ -721,7 +725,8 @@ namespace TelriNix
 				(double)(e.Location.Y - CircleCenter.Value.Y), 2));
 			// The box is normalised like the rectangle tool's, so the drag can go in any
 			// direction.
-			g.DrawRectangle(new Pen(Brushes.Black, 2), Math.Min(CircleCenter.Value.X, e.X),
+			Pen erasePen = new Pen(Brushes.Black, 2);
+			g.DrawRectangle(erasePen, Math.Min(CircleCenter.Value.X, e.X),
 				   Math.Min(CircleCenter.Value.Y, e.Y),
 				   Math.Abs(Math.Max(CircleCenter.Value.X, e.X) - Math.Min(CircleCenter.Value.X, e.X)),
 				   Math.Abs(Math.Max(CircleCenter.Value.Y, e.Y) - Math.Min(CircleCenter.Value.Y, e.Y)));
@@ -734,11 +739,12 @@ namespace TelriNix
 				(double)(e.Location.X - CircleCenter.Value.X), 2) +
 				Math.Pow(
 				(double)(e.Location.Y - CircleCenter.Value.Y), 2));
-			g1.DrawRectangle(new Pen(Brushes.Black, 2), Math.Min(CircleCenter.Value.X, e.X),
+			g1.DrawRectangle(erasePen, Math.Min(CircleCenter.Value.X, e.X),
 				   Math.Min(CircleCenter.Value.Y, e.Y),
 				   Math.Abs(Math.Max(CircleCenter.Value.X, e.X) - Math.Min(CircleCenter.Value.X, e.X)),
 				   Math.Abs(Math.Max(CircleCenter.Value.Y, e.Y) - Math.Min(CircleCenter.Value.Y, e.Y)));
 			g1.Dispose();
+			erasePen.Dispose();
 			bdp.Invalidate();
 			BrailleDisplayPanel.Invalidate();
 		}
