@@ -59,6 +59,8 @@ public class JalvaVikTests
         Color[,] source = Grid(4, 4, (x, y) => Gray(x == 1 && y == 2 ? 255 : 10));
 
         AllPixels(MedianFilter.RunFilter(source, 3), (x, y) => Gray(10));
+        ImageData corner = new ImageData(Grid(4, 4, (x, y) => Gray(x == 3 && y == 3 ? 255 : 10)));
+        Assert.Equal(10, MedianFilter.RunFilter(corner, ImageData.ColorChannel.RED, 3).RawData[3, 3, 0]);
         // Every 3x3 window of a 3x3 grid holds all nine values, whose middle is 50.
         AllPixels(MedianFilter.RunFilter(Grid(3, 3, (x, y) => Gray(10 + 10 * (3 * x + y))), 3), (x, y) => Gray(50));
     }
@@ -76,10 +78,11 @@ public class JalvaVikTests
         // A 1 by 3 element reaches along the second index only.
         AllPixels(Morphology.Erode(source, new int[,] { { 1, 1, 1 } }), (x, y) => Gray(x == 2 && Math.Abs(y - 2) <= 1 ? 0 : 255));
 
-        ImageData red = Morphology.Erode(new ImageData(source), StructuringElement.Square3x3, ImageData.ColorChannel.RED);
-        Assert.Equal(Color.FromArgb(0, 255, 255).ToArgb(), red.GetData()[1, 3].ToArgb());
-        ImageData blue = Morphology.Dilate(new ImageData(source), StructuringElement.Square3x3, ImageData.ColorChannel.BLUE);
-        Assert.Equal(Color.FromArgb(0, 0, 255).ToArgb(), blue.GetData()[2, 2].ToArgb());
+        // On one channel, a dot beside the last row and column reaches them.
+        var dark = new ImageData(Grid(5, 5, (x, y) => Gray(x == 3 && y == 3 ? 0 : 255)));
+        Assert.Equal(0, Morphology.Erode(dark, StructuringElement.Square3x3, ImageData.ColorChannel.RED).RawData[4, 4, 0]);
+        var bright = new ImageData(Grid(5, 5, (x, y) => Gray(x == 3 && y == 3 ? 255 : 0)));
+        Assert.Equal(255, Morphology.Dilate(bright, StructuringElement.Square3x3, ImageData.ColorChannel.BLUE).RawData[4, 4, 2]);
     }
 
     [Fact]
@@ -132,6 +135,8 @@ public class JalvaVikTests
         Color[,] source = Grid(4, 4, (x, y) => Gray(x < 2 ? 40 : 200));
 
         Assert.Equal(120, JalvaVikUtility.GetOptimalThreshold(source));
+        // The last row and column count too.
+        Assert.Equal(120, JalvaVikUtility.GetOptimalThreshold(Grid(2, 2, (x, y) => Gray(x == 1 && y == 1 ? 200 : 40))));
     }
 
     [Fact]
