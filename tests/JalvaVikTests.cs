@@ -119,6 +119,8 @@ public class JalvaVikTests
         Color[,] source = Grid(2, 2, (x, y) => Gray(x == 0 ? 50 : 150));
 
         AllPixels(HistogramTools.EqualizeHistogram(source), (x, y) => Gray(x == 0 ? 127 : 255));
+        ImageData red = HistogramTools.EqualizeHistogram(new ImageData(source), ImageData.ColorChannel.RED);
+        AllPixels(red.GetData(), (x, y) => x == 0 ? Color.FromArgb(127, 50, 50) : Color.FromArgb(255, 150, 150));
         AllPixels(HistogramTools.StretchHistogram(source), (x, y) => Gray(x == 0 ? 0 : 255));
         ImageData blue = HistogramTools.StretchHistogram(new ImageData(source), ImageData.ColorChannel.BLUE);
         AllPixels(blue.GetData(), (x, y) => x == 0 ? Color.FromArgb(50, 50, 0) : Color.FromArgb(150, 150, 255));
