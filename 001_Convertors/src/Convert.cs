@@ -24,15 +24,15 @@ namespace Convertors
             if (stringToConvert.StartsWith("\x1B\x04", StringComparison.Ordinal))
             {
                 List<string> chunk = new List<string>();
-                int idx = 0;
+                int idx;
                 while (stringToConvert != "")
                 {
                     // Pages are split on ESC 0x04 00 00 01; a bare ESC 0x04 is accepted as the
                     // first page start when no full marker exists.
-                    idx = stringToConvert.Substring(0).IndexOf("\x1B\x04\x00\x00\x01", StringComparison.Ordinal);
+                    idx = stringToConvert.IndexOf("\x1B\x04\x00\x00\x01", StringComparison.Ordinal);
                     if (idx == -1)
                     {
-                        idx = stringToConvert.Substring(0).IndexOf("\x1B\x04", StringComparison.Ordinal);
+                        idx = stringToConvert.IndexOf("\x1B\x04", StringComparison.Ordinal);
 
                         if (idx == -1)
                             break;
@@ -40,7 +40,7 @@ namespace Convertors
                     // Skipping two characters removes only ESC 0x04, so each chunk still begins
                     // with 00 00 01, which the Remove(0, 3) below drops.
                     stringToConvert = stringToConvert.Substring(idx + 2);
-                    idx = stringToConvert.Substring(0).IndexOf("\x1B\x04\x00\x00\x01", StringComparison.Ordinal);
+                    idx = stringToConvert.IndexOf("\x1B\x04\x00\x00\x01", StringComparison.Ordinal);
 
                     if (idx == -1)
                         break;
@@ -54,17 +54,17 @@ namespace Convertors
                 for (int c = 0; c < chunk.Count; c++)
                 {
 
-                    string ffRemoved = string.Empty;
+                    string pageData;
                     // A single chunk that still starts with ESC 0x04 00 had no marker stripped by
                     // the split loop, so five characters are removed instead of three.
                     if (chunk.Count == 1 && chunk[0].StartsWith("\x1b\x04\x00", StringComparison.Ordinal))
-                        ffRemoved = chunk[0].Remove(0, 5);
+                        pageData = chunk[0].Remove(0, 5);
                     else
-                        ffRemoved = chunk[c].Remove(0, 3);
+                        pageData = chunk[c].Remove(0, 3);
 
                     // Windows-1252 maps each character back to one byte, which the little-endian
                     // width and height fields and the raster data rely on.
-                    var bytes = Encoding.GetEncoding("Windows-1252").GetBytes(ffRemoved);
+                    var bytes = Encoding.GetEncoding("Windows-1252").GetBytes(pageData);
 
                     int resolution = 20;
                     // Width and height are 16-bit little-endian; for example bytes 0x40 0x01 give
@@ -76,10 +76,10 @@ namespace Convertors
 
                     // Any page over 12 inches ends the job: "Error" follows the pages already
                     // converted.
-                    if (((float)x / (float)resolution) > 12)
+                    if ((float)x / resolution > 12)
                     {
                         System.Windows.Forms.MessageBox.Show("Cannot convert this prn.\nThe form size is too large\nPaper width must be less than or equal to 12 inches\n" +
-                            "width = " + ((float)x / (float)resolution).ToString());
+                            "width = " + ((float)x / resolution).ToString());
                         convertedStrings.Add("Error");
                         return convertedStrings;
                     }
@@ -208,7 +208,7 @@ namespace Convertors
                     char escapeChar = (char)27;
                     // The page length character is the height in inches offset from '@', so 220
                     // rows at 20 dpi gives 'K'.
-                    sb.Append(escapeChar.ToString() + "Fgg2" + escapeChar.ToString() + "T" + ((char)((y / resolution) + 64)));
+                    sb.Append(escapeChar + "Fgg2" + escapeChar + "T" + (char)(y / resolution + 64));
 
                     int tabSpace = 0;
                     if ((xEnd - xStart < 215) && phoenixType == 1)
@@ -216,7 +216,7 @@ namespace Convertors
                         // Centres the picture in the 216-dot width, where a space is a cell two
                         // dots wide; for example 116 dots wide gives 25 cells of padding, and 21
                         // spaces are written per line.
-                        tabSpace = (int)((216 - ((float)xEnd - (float)xStart)) / 4); 
+                        tabSpace = (216 - (xEnd - xStart)) / 4;
                     }
 
                     for (int i = 0; i < length; i += 3)
@@ -232,10 +232,9 @@ namespace Convertors
                         for (int j = xStart; j <= xEnd; j += 2)
                         {
                             // pack two 3-dot tall columns into a byte
-                            byte value;
                             // Raster values of 0 or 1 count as blank; only values above 1 raise a
                             // dot. Adding 32 keeps every cell at or above the space character.
-                            value = (byte)(
+                            byte value = (byte)(
                                 (raster[j, i] > 1 ? 1 : 0) +
                                 ((raster[j, i + 1] > 1 ? 1 : 0) << 1) +
                                 ((raster[j, i + 2] > 1 ? 1 : 0) << 2) +
@@ -243,7 +242,7 @@ namespace Convertors
                                 ((raster[j + 1, i + 1] > 1 ? 1 : 0) << 4) +
                                 ((raster[j + 1, i + 2] > 1 ? 1 : 0) << 5) + 32);
 
-                            sb.Append(((char)value));
+                            sb.Append((char)value);
                         }
                         sb.Append(Environment.NewLine);
                     }
@@ -253,8 +252,7 @@ namespace Convertors
                         sb.Append("\x0c\x1a");
                     else
                         sb.Append("\x1a");
-                    ffRemoved = sb.ToString();
-                    convertedStrings.Add(ffRemoved);
+                    convertedStrings.Add(sb.ToString());
                 }
             }
             else
