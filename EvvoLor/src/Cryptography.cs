@@ -38,32 +38,32 @@ namespace EvvoLor {
 		#endregion
 
 		#region Key generation
-		protected static uint GenerateKey(uint a_seed, uint a_rule, uint a_itterations) {
+		protected static uint GenerateKey(uint a_seed, uint a_rule, uint a_iterations) {
 			string m_binaryRule = Convert.ToString(a_rule, 2);
 			for (int i = m_binaryRule.Length; i < 8; i++) {
 				m_binaryRule = "0" + m_binaryRule;
 			}
 			
-			string m_rijndealSeed = Convert.ToString(a_seed, 2);
-			for (int i = m_rijndealSeed.Length; i < 32; i++) {
-				m_rijndealSeed = "0" + m_rijndealSeed;
+			string m_binarySeed = Convert.ToString(a_seed, 2);
+			for (int i = m_binarySeed.Length; i < 32; i++) {
+				m_binarySeed = "0" + m_binarySeed;
 			}
 			
-			for (int i = 0; i < a_itterations; i++) {
+			for (int i = 0; i < a_iterations; i++) {
 				string m_newSeed = string.Empty;
 
-				for (int j = 0; j < m_rijndealSeed.Length; j++) {
+				for (int j = 0; j < m_binarySeed.Length; j++) {
 					if (j == 0) {
-						m_newSeed += m_binaryRule[Convert.ToInt32(m_rijndealSeed[j] + "" + m_rijndealSeed[(j + 1) % m_rijndealSeed.Length] + "" + m_rijndealSeed[m_rijndealSeed.Length - 1], 2)];
+						m_newSeed += m_binaryRule[Convert.ToInt32(m_binarySeed[j] + "" + m_binarySeed[(j + 1) % m_binarySeed.Length] + "" + m_binarySeed[m_binarySeed.Length - 1], 2)];
 					} else {
-						m_newSeed += m_binaryRule[Convert.ToInt32(m_rijndealSeed[j] + "" + m_rijndealSeed[(j - 1) % m_rijndealSeed.Length] + "" + m_rijndealSeed[(j + 1) % m_rijndealSeed.Length], 2)];
+						m_newSeed += m_binaryRule[Convert.ToInt32(m_binarySeed[j] + "" + m_binarySeed[(j - 1) % m_binarySeed.Length] + "" + m_binarySeed[(j + 1) % m_binarySeed.Length], 2)];
 					}
 				}
 
-				m_rijndealSeed = m_newSeed;
+				m_binarySeed = m_newSeed;
 			}
 
-			return Convert.ToUInt32(m_rijndealSeed, 2);
+			return Convert.ToUInt32(m_binarySeed, 2);
 		}
 		#endregion
 
