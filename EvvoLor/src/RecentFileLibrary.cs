@@ -97,15 +97,15 @@ namespace EvvoLor {
 			StreamReader m_file_stream = null;
 			switch (a_file_type) {
 				case FileType.SOURCE:
-					m_file_stream = new StreamReader(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "" +
+					m_file_stream = new StreamReader(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) +
 													 "\\FirebirdGraphics\\RecentFiles\\SourceFiles.xml");
 					break;
 				case FileType.GRAPHIC:
-					m_file_stream = new StreamReader(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "" +
+					m_file_stream = new StreamReader(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) +
 													 "\\FirebirdGraphics\\RecentFiles\\GraphicFiles.xml");
 					break;
 				case FileType.TEXT:
-					m_file_stream = new StreamReader(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "" +
+					m_file_stream = new StreamReader(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) +
 													 "\\FirebirdGraphics\\RecentFiles\\BrailleFiles.xml");
 					break;
 			}
@@ -133,15 +133,15 @@ namespace EvvoLor {
 			StreamWriter m_file_stream = null;
 			switch (a_file_type) {
 				case FileType.SOURCE:
-					m_file_stream = new StreamWriter(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "" +
+					m_file_stream = new StreamWriter(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) +
 													 "\\FirebirdGraphics\\RecentFiles\\SourceFiles.xml");
 					break;
 				case FileType.GRAPHIC:
-					m_file_stream = new StreamWriter(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "" +
+					m_file_stream = new StreamWriter(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) +
 													 "\\FirebirdGraphics\\RecentFiles\\GraphicFiles.xml");
 					break;
 				case FileType.TEXT:
-					m_file_stream = new StreamWriter(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "" +
+					m_file_stream = new StreamWriter(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) +
 													 "\\FirebirdGraphics\\RecentFiles\\BrailleFiles.xml");
 					break;
 			}
