@@ -52,11 +52,11 @@ namespace JalvaVik.Clustering
 
         protected static Color[,] ColorImage(Color[,] a_color_data, Func<Color, double> a_value_metric, Func<double, double, double> a_distance_metric, List<DataPoint> a_data_set, List<double> a_centroids)
         {
-            Color[] _CENTROIDS = new Color[a_centroids.Count];
+            Color[] CentroidColors = new Color[a_centroids.Count];
             Color[,] ColorData = new Color[a_color_data.GetUpperBound(0) + 1, a_color_data.GetUpperBound(1) + 1];
 
             //Start every centroid color as white
-            for (int x = 0; x < _CENTROIDS.Count(); x++) { _CENTROIDS[x] = Color.FromArgb(255, 255, 255, 255); }
+            for (int x = 0; x < CentroidColors.Length; x++) { CentroidColors[x] = Color.FromArgb(255, 255, 255, 255); }
 
             for (int x = 0; x < a_data_set.Count; x++)
             {
@@ -67,9 +67,9 @@ namespace JalvaVik.Clustering
                         // For each cluster, this picks the member whose value is nearest the
                         // centroid. A cluster whose members are all farther than white stays
                         // white.
-                        if (a_distance_metric(a_value_metric(a_data_set[x].Color), a_centroids[y]) < a_distance_metric(a_value_metric(_CENTROIDS[y]), a_centroids[y]))
+                        if (a_distance_metric(a_value_metric(a_data_set[x].Color), a_centroids[y]) < a_distance_metric(a_value_metric(CentroidColors[y]), a_centroids[y]))
                         {
-                            _CENTROIDS[y] = a_data_set[x].Color;
+                            CentroidColors[y] = a_data_set[x].Color;
                         }
                     }
                 }
@@ -78,7 +78,7 @@ namespace JalvaVik.Clustering
             for (int x = 0; x < a_data_set.Count; x++)
             {
                 // Output is opaque, and every pixel takes its cluster's representative colour.
-                ColorData[a_data_set[x].X, a_data_set[x].Y] = Color.FromArgb(255, _CENTROIDS[a_data_set[x].Index]);
+                ColorData[a_data_set[x].X, a_data_set[x].Y] = Color.FromArgb(255, CentroidColors[a_data_set[x].Index]);
             }
 
             return ColorData;
@@ -86,27 +86,27 @@ namespace JalvaVik.Clustering
 
         protected static void UpdateCentroids(List<DataPoint> a_data_set, List<double> a_centroids, Func<Color, double> a_value_metric)
         {
-            double[] _NEW_CLUSTER_MEANS = new double[a_centroids.Count];
-            int[] _GROUP_POPULATION = new int[a_centroids.Count];
+            double[] NewClusterMeans = new double[a_centroids.Count];
+            int[] GroupPopulation = new int[a_centroids.Count];
 
             //Sum of member's color values per group
             for (int x = 0; x < a_data_set.Count; x++)
             {
-                _NEW_CLUSTER_MEANS[a_data_set[x].Index] += a_value_metric(a_data_set[x].Color);
-                _GROUP_POPULATION[a_data_set[x].Index]++;
+                NewClusterMeans[a_data_set[x].Index] += a_value_metric(a_data_set[x].Color);
+                GroupPopulation[a_data_set[x].Index]++;
             }
 
             //Normalize group's member count 
             for (int x = 0; x < a_centroids.Count; x++)
             {
-                if (_GROUP_POPULATION[x] > 0)
+                if (GroupPopulation[x] > 0)
                 {
-                    _NEW_CLUSTER_MEANS[x] = _NEW_CLUSTER_MEANS[x] / _GROUP_POPULATION[x];
+                    NewClusterMeans[x] = NewClusterMeans[x] / GroupPopulation[x];
                 }
                 else
                 {
                     // An empty cluster keeps its previous centroid instead of dividing by zero.
-                    _NEW_CLUSTER_MEANS[x] = a_centroids[x];
+                    NewClusterMeans[x] = a_centroids[x];
                 }
             }
 
@@ -114,7 +114,7 @@ namespace JalvaVik.Clustering
             // sees the new means.
             a_centroids.Clear();
 
-            foreach(double d in _NEW_CLUSTER_MEANS)
+            foreach(double d in NewClusterMeans)
             a_centroids.Add(d);
         }
 

@@ -50,17 +50,17 @@ namespace JalvaVik.Extensions
             {
                 if (a_color_data.GetUpperBound(0) + 1 == a_source_image.Width && a_color_data.GetUpperBound(1) + 1 == a_source_image.Height)
                 {
-                    BitmapData _DATA = LockImage(a_source_image);
+                    BitmapData ImageData = LockImage(a_source_image);
 
                     for (int y = 0; y < a_source_image.Height; y++)
                     {
                         for (int x = 0; x < a_source_image.Width; x++)
                         {
-                            SetColor(_DATA, x, y, a_color_data[x, y]);
+                            SetColor(ImageData, x, y, a_color_data[x, y]);
                         }
                     }
 
-                    UnlockImage(a_source_image, _DATA);
+                    UnlockImage(a_source_image, ImageData);
                 }
                 else
                 {
@@ -143,7 +143,7 @@ namespace JalvaVik.Extensions
             if (desired_width <= 0 || desired_height <= 0)
             {
                 //If this is the invalid value, ask reflection for its instance name
-                throw new InvalidDimensionException("Invalid Dimension Specified For Resize.", (desired_width <= 0 ? ETReflection.ETReflection.GetInstanceName((object)desired_width) : ETReflection.ETReflection.GetInstanceName((object)desired_height)));
+                throw new InvalidDimensionException("Invalid Dimension Specified For Resize.", (desired_width <= 0 ? ETReflection.ETReflection.GetInstanceName(desired_width) : ETReflection.ETReflection.GetInstanceName(desired_height)));
             }
 
             if (a_source_image != null)
@@ -161,7 +161,7 @@ namespace JalvaVik.Extensions
                     width = desired_width;
                     // Truncated toward zero, but at least 1, so a very wide image still gives a
                     // bitmap the constructor accepts.
-                    height = Math.Max(1, (int)(desired_width * ((double)a_source_image.Height / (double)a_source_image.Width)));
+                    height = Math.Max(1, (int)(desired_width * ((double)a_source_image.Height / a_source_image.Width)));
                 }
                 else
                 {
@@ -173,7 +173,7 @@ namespace JalvaVik.Extensions
                     }
 
                     height = desired_height;
-                    width = Math.Max(1, (int)(desired_height * ((double)a_source_image.Width / (double)a_source_image.Height)));
+                    width = Math.Max(1, (int)(desired_height * ((double)a_source_image.Width / a_source_image.Height)));
                 }
 
                 return new Bitmap(a_source_image, new Size(width, height));

@@ -12,9 +12,7 @@ namespace JalvaVik.Extensions
         /// </summary>
         public static byte GetIntensity(this System.Drawing.Color a_input)
         {
-            byte i = (byte)Math.Max(0, Math.Min(255, (a_input.R + a_input.G + a_input.B) / 3));
-
-            return i;
+            return (byte)Math.Max(0, Math.Min(255, (a_input.R + a_input.G + a_input.B) / 3));
         }
     }
 }

@@ -18,18 +18,18 @@ namespace JalvaVik.Extensions
             {
                 Color[,] Data = new Color[a_source_image.PixelWidth, a_source_image.PixelHeight];
 
-                byte[] _Data = new byte[a_source_image.PixelWidth * a_source_image.PixelHeight * 4];
-                a_source_image.CopyPixels(_Data, a_source_image.BackBufferStride, 0);
+                byte[] Pixels = new byte[a_source_image.PixelWidth * a_source_image.PixelHeight * 4];
+                a_source_image.CopyPixels(Pixels, a_source_image.BackBufferStride, 0);
 
                 for (int y = 0; y < a_source_image.PixelHeight; y++)
                 {
                     for (int x = 0; x < a_source_image.PixelWidth; x++)
                     {
                         // The pixel offset is 4 * (y * width + x), with no row padding.
-                        Data[x, y] = Color.FromArgb(_Data[4 * (y * a_source_image.PixelWidth + x) + 3],
-                                                        _Data[4 * (y * a_source_image.PixelWidth + x) + 2],
-                                                        _Data[4 * (y * a_source_image.PixelWidth + x) + 1],
-                                                        _Data[4 * (y * a_source_image.PixelWidth + x)]);
+                        Data[x, y] = Color.FromArgb(Pixels[4 * (y * a_source_image.PixelWidth + x) + 3],
+                                                        Pixels[4 * (y * a_source_image.PixelWidth + x) + 2],
+                                                        Pixels[4 * (y * a_source_image.PixelWidth + x) + 1],
+                                                        Pixels[4 * (y * a_source_image.PixelWidth + x)]);
                     }
                 }
 
@@ -87,7 +87,7 @@ namespace JalvaVik.Extensions
             if (a_width <= 0 || a_height <= 0)
             {
                 //If this is the invalid value, ask reflection for its instance name
-                throw new InvalidDimensionException("Invalid Dimension Specified For Resize.", (a_width <= 0 ? ETReflection.ETReflection.GetInstanceName((object)a_width) : ETReflection.ETReflection.GetInstanceName((object)a_height)));
+                throw new InvalidDimensionException("Invalid Dimension Specified For Resize.", (a_width <= 0 ? ETReflection.ETReflection.GetInstanceName(a_width) : ETReflection.ETReflection.GetInstanceName(a_height)));
             }
 
             if (a_source_image != null)

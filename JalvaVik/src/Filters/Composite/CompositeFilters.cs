@@ -15,10 +15,9 @@ namespace JalvaVik.Filters.Composite
         /// </summary>
         public static Color Additive(Color a_input_one, Color a_input_two, object a_argument)
         {
-            Color result = Color.FromArgb(Math.Max(0, Math.Min(255, a_input_one.R + a_input_two.R)),
-                                          Math.Max(0, Math.Min(255, a_input_one.G + a_input_two.G)), 
-                                          Math.Max(0, Math.Min(255, a_input_one.B + a_input_two.B)));
-            return result;
+            return Color.FromArgb(Math.Max(0, Math.Min(255, a_input_one.R + a_input_two.R)),
+                                  Math.Max(0, Math.Min(255, a_input_one.G + a_input_two.G)),
+                                  Math.Max(0, Math.Min(255, a_input_one.B + a_input_two.B)));
         }
 
         /// <summary>
@@ -38,10 +37,9 @@ namespace JalvaVik.Filters.Composite
             else
             {
                 // Per-channel minimum. The result is opaque regardless of the inputs' alpha.
-                Color result = Color.FromArgb((int)Math.Min(a_input_one.R, a_input_two.R),
-                                              (int)Math.Min(a_input_one.G, a_input_two.G),
-                                              (int)Math.Min(a_input_one.B, a_input_two.B));
-                return result;
+                return Color.FromArgb(Math.Min(a_input_one.R, a_input_two.R),
+                                      Math.Min(a_input_one.G, a_input_two.G),
+                                      Math.Min(a_input_one.B, a_input_two.B));
             }            
         }
 
@@ -49,36 +47,32 @@ namespace JalvaVik.Filters.Composite
         {
             // Gives |R1 - R2|, so 30 and 200 both yield 170. The clamp never triggers, because
             // byte differences always stay within 0 to 255.
-            Color result = Color.FromArgb(Math.Max(0, Math.Min(255, Math.Abs(a_input_one.R - a_input_two.R))),
-                                          Math.Max(0, Math.Min(255, Math.Abs(a_input_one.G - a_input_two.G))),
-                                          Math.Max(0, Math.Min(255, Math.Abs(a_input_one.B - a_input_two.B))));
-            return result;
+            return Color.FromArgb(Math.Max(0, Math.Min(255, Math.Abs(a_input_one.R - a_input_two.R))),
+                                  Math.Max(0, Math.Min(255, Math.Abs(a_input_one.G - a_input_two.G))),
+                                  Math.Max(0, Math.Min(255, Math.Abs(a_input_one.B - a_input_two.B))));
         }
 
         public static Color OR(Color a_input_one, Color a_input_two, object a_argument)
         {
             // OR, AND and XOR of two bytes always stay within 0 to 255, so the clamp is a no-op.
             // Alpha is not combined.
-            Color result = Color.FromArgb(Math.Max(0, Math.Min(255, a_input_one.R | a_input_two.R)),
-                              Math.Max(0, Math.Min(255, a_input_one.G | a_input_two.G)),
-                              Math.Max(0, Math.Min(255, a_input_one.B | a_input_two.B)));
-            return result;
+            return Color.FromArgb(Math.Max(0, Math.Min(255, a_input_one.R | a_input_two.R)),
+                                  Math.Max(0, Math.Min(255, a_input_one.G | a_input_two.G)),
+                                  Math.Max(0, Math.Min(255, a_input_one.B | a_input_two.B)));
         }
 
         public static Color AND(Color a_input_one, Color a_input_two, object a_argument)
         {
-            Color result = Color.FromArgb(Math.Max(0, Math.Min(255, a_input_one.R & a_input_two.R)),
-                 Math.Max(0, Math.Min(255, a_input_one.G & a_input_two.G)),
-                 Math.Max(0, Math.Min(255, a_input_one.B & a_input_two.B)));
-            return result;
+            return Color.FromArgb(Math.Max(0, Math.Min(255, a_input_one.R & a_input_two.R)),
+                                  Math.Max(0, Math.Min(255, a_input_one.G & a_input_two.G)),
+                                  Math.Max(0, Math.Min(255, a_input_one.B & a_input_two.B)));
         }
 
         public static Color XOR(Color a_input_one, Color a_input_two, object a_argument)
         {
-            Color result = Color.FromArgb(Math.Max(0, Math.Min(255, a_input_one.R ^ a_input_two.R)),
-                 Math.Max(0, Math.Min(255, a_input_one.G ^ a_input_two.G)),
-                 Math.Max(0, Math.Min(255, a_input_one.B ^ a_input_two.B)));
-            return result;
+            return Color.FromArgb(Math.Max(0, Math.Min(255, a_input_one.R ^ a_input_two.R)),
+                                  Math.Max(0, Math.Min(255, a_input_one.G ^ a_input_two.G)),
+                                  Math.Max(0, Math.Min(255, a_input_one.B ^ a_input_two.B)));
         }
 
         /// <summary>
@@ -88,9 +82,9 @@ namespace JalvaVik.Filters.Composite
         public static Color Subtract(Color a_input_one, Color a_input_two, object a_argument)
         {
             return Color.FromArgb(
-                (byte)Math.Max(0, ((int)a_input_one.R - (int)a_input_two.R)),
-                (byte)Math.Max(0, ((int)a_input_one.G - (int)a_input_two.G)),
-                (byte)Math.Max(0, ((int)a_input_one.B - (int)a_input_two.B)));
+                (byte)Math.Max(0, a_input_one.R - a_input_two.R),
+                (byte)Math.Max(0, a_input_one.G - a_input_two.G),
+                (byte)Math.Max(0, a_input_one.B - a_input_two.B));
         }
     }
 }

@@ -25,9 +25,7 @@ namespace JalvaVik.Filters.Median
         /// <returns>Returns a new color array.</returns>
         public static Color[,] RunFilter(Color[,] a_color_data, int a_aperture) 
         {
-            Color[,] l_result_data = null;
-
-            l_result_data = new Color[a_color_data.GetUpperBound(0) + 1, a_color_data.GetUpperBound(1) + 1];
+            Color[,] l_result_data = new Color[a_color_data.GetUpperBound(0) + 1, a_color_data.GetUpperBound(1) + 1];
 
             Size l_aperture = new Size(a_aperture, a_aperture);
 
@@ -56,33 +54,33 @@ namespace JalvaVik.Filters.Median
                     int l_median_red = 0; int l_median_green = 0; int l_median_blue = 0;
                     // These flags keep only the first bin where the running count crosses the
                     // threshold.
-                    bool l_red = true;
-                    bool l_blue = true;
-                    bool l_green = true;
+                    bool l_red_searching = true;
+                    bool l_blue_searching = true;
+                    bool l_green_searching = true;
 
                     for (int k = 0; k < 256; k++) 
                     {
                         l_red_c += l_reds[k];
                         // The running count must pass floor(w*h/2). For a 3x3 aperture that is 4,
                         // so the fifth-smallest of the 9 values, the middle one, is picked.
-                        if ((int)(l_aperture.Width * l_aperture.Height / 2.0) < l_red_c && l_red) 
+                        if ((int)(l_aperture.Width * l_aperture.Height / 2.0) < l_red_c && l_red_searching) 
                         {
                             l_median_red = k;
-                            l_red = false;
+                            l_red_searching = false;
                         }
 
                         l_green_c += l_greens[k];
-                        if ((int)(l_aperture.Width * l_aperture.Height / 2.0) < l_green_c && l_green) 
+                        if ((int)(l_aperture.Width * l_aperture.Height / 2.0) < l_green_c && l_green_searching) 
                         {
                             l_median_green = k;
-                            l_green = false;
+                            l_green_searching = false;
                         }
 
                         l_blue_c += l_blues[k];
-                        if ((int)(l_aperture.Width * l_aperture.Height / 2.0) < l_blue_c && l_blue) 
+                        if ((int)(l_aperture.Width * l_aperture.Height / 2.0) < l_blue_c && l_blue_searching) 
                         {
                             l_median_blue = k;
-                            l_blue = false;
+                            l_blue_searching = false;
                         }
                     }
                     // The output is fully opaque.
@@ -102,10 +100,8 @@ namespace JalvaVik.Filters.Median
         /// <returns>Returns a new ImageData object.</returns>
         public static ImageData RunFilter(ImageData a_color_data, ImageData.ColorChannel a_color_channel, int a_aperture)
         {
-            ImageData l_result_data = null;
-
             // The result starts from the input data, so only the selected channel changes.
-            l_result_data = new ImageData(a_color_data.GetData());
+            ImageData l_result_data = new ImageData(a_color_data.GetData());
 
             Size l_aperture = new Size(a_aperture, a_aperture);
 
@@ -145,13 +141,13 @@ namespace JalvaVik.Filters.Median
                         case (ImageData.ColorChannel.RED):
                             // Index Count/2 on the sorted list. With 9 values that is index 4, the
                             // fifth-smallest, which is the middle of the window.
-                            l_result_data.RawData[i, j, 0] = (byte)l_r_values[l_r_values.Count() / 2];
+                            l_result_data.RawData[i, j, 0] = (byte)l_r_values[l_r_values.Count / 2];
                             break;
                         case (ImageData.ColorChannel.GREEN):
-                            l_result_data.RawData[i, j, 1] = (byte)l_g_values[l_g_values.Count() / 2];
+                            l_result_data.RawData[i, j, 1] = (byte)l_g_values[l_g_values.Count / 2];
                             break;
                         case (ImageData.ColorChannel.BLUE):
-                            l_result_data.RawData[i, j, 2] = (byte)l_b_values[l_b_values.Count() / 2];
+                            l_result_data.RawData[i, j, 2] = (byte)l_b_values[l_b_values.Count / 2];
                             break;
                     }
                 }

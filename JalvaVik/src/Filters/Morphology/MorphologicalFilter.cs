@@ -85,7 +85,7 @@ namespace JalvaVik.Filters.Morphology
             {
                 for (int j = 0; j <= a_color_data.GetUpperBound(1); j++)
                 {
-                    byte l_min_r = 0; byte l_min_g = 0; byte l_min_b = 0;
+                    byte l_max_r = 0; byte l_max_g = 0; byte l_max_b = 0;
 
                     for (int k = i - l_se_size.Width / 2; k <= i + l_se_size.Width / 2; k++)
                     {
@@ -99,25 +99,25 @@ namespace JalvaVik.Filters.Morphology
 
                             // Only element entries equal to 1 take part, and the largest value under
                             // them is kept. The starting value of 0 is what remains if none do.
-                            if (a_structuring_element[l_se_i, l_se_j] == 1 && !(a_color_data[l_mod_i, l_mod_j].R < l_min_r))
+                            if (a_structuring_element[l_se_i, l_se_j] == 1 && !(a_color_data[l_mod_i, l_mod_j].R < l_max_r))
                             {
-                                l_min_r = a_color_data[l_mod_i, l_mod_j].R;
+                                l_max_r = a_color_data[l_mod_i, l_mod_j].R;
                             }
 
-                            if (a_structuring_element[l_se_i, l_se_j] == 1 && !(a_color_data[l_mod_i, l_mod_j].G < l_min_g))
+                            if (a_structuring_element[l_se_i, l_se_j] == 1 && !(a_color_data[l_mod_i, l_mod_j].G < l_max_g))
                             {
-                                l_min_g = a_color_data[l_mod_i, l_mod_j].G;
+                                l_max_g = a_color_data[l_mod_i, l_mod_j].G;
                             }
 
-                            if (a_structuring_element[l_se_i, l_se_j] == 1 && !(a_color_data[l_mod_i, l_mod_j].B < l_min_b))
+                            if (a_structuring_element[l_se_i, l_se_j] == 1 && !(a_color_data[l_mod_i, l_mod_j].B < l_max_b))
                             {
-                                l_min_b = a_color_data[l_mod_i, l_mod_j].B;
+                                l_max_b = a_color_data[l_mod_i, l_mod_j].B;
                             }
                         }
                     }
 
                     // The output is fully opaque.
-                    l_result_data[i, j] = Color.FromArgb(l_min_r, l_min_g, l_min_b);
+                    l_result_data[i, j] = Color.FromArgb(l_max_r, l_max_g, l_max_b);
                 }
             }
 
@@ -231,7 +231,7 @@ namespace JalvaVik.Filters.Morphology
             {
                 for (int j = 0; j <= a_color_data.RawData.GetUpperBound(1); j++)
                 {
-                    byte l_min_r = 0; byte l_min_g = 0; byte l_min_b = 0;
+                    byte l_max_r = 0; byte l_max_g = 0; byte l_max_b = 0;
 
                     for (int k = i - l_se_size.Width / 2; k <= i + l_se_size.Width / 2; k++)
                     {
@@ -243,19 +243,19 @@ namespace JalvaVik.Filters.Morphology
                             int l_se_i = k - (i - l_se_size.Width / 2);
                             int l_se_j = l - (j - l_se_size.Height / 2);
 
-                            if (a_structuring_element[l_se_i, l_se_j] == 1 && !(a_color_data.RawData[l_mod_i, l_mod_j, 0] < l_min_r))
+                            if (a_structuring_element[l_se_i, l_se_j] == 1 && !(a_color_data.RawData[l_mod_i, l_mod_j, 0] < l_max_r))
                             {
-                                l_min_r = a_color_data.RawData[l_mod_i, l_mod_j, 0];
+                                l_max_r = a_color_data.RawData[l_mod_i, l_mod_j, 0];
                             }
 
-                            if (a_structuring_element[l_se_i, l_se_j] == 1 && !(a_color_data.RawData[l_mod_i, l_mod_j, 1] < l_min_g))
+                            if (a_structuring_element[l_se_i, l_se_j] == 1 && !(a_color_data.RawData[l_mod_i, l_mod_j, 1] < l_max_g))
                             {
-                                l_min_g = a_color_data.RawData[l_mod_i, l_mod_j, 1];
+                                l_max_g = a_color_data.RawData[l_mod_i, l_mod_j, 1];
                             }
 
-                            if (a_structuring_element[l_se_i, l_se_j] == 1 && !(a_color_data.RawData[l_mod_i, l_mod_j, 2] < l_min_b))
+                            if (a_structuring_element[l_se_i, l_se_j] == 1 && !(a_color_data.RawData[l_mod_i, l_mod_j, 2] < l_max_b))
                             {
-                                l_min_b = a_color_data.RawData[l_mod_i, l_mod_j, 2];
+                                l_max_b = a_color_data.RawData[l_mod_i, l_mod_j, 2];
                             }
                         }
                     }
@@ -265,13 +265,13 @@ namespace JalvaVik.Filters.Morphology
                     switch (a_color_channel)
                     {
                         case ImageData.ColorChannel.RED:
-                            l_result_data.RawData[i, j, 0] = l_min_r;
+                            l_result_data.RawData[i, j, 0] = l_max_r;
                             break;
                         case ImageData.ColorChannel.GREEN:
-                            l_result_data.RawData[i, j, 1] = l_min_g;
+                            l_result_data.RawData[i, j, 1] = l_max_g;
                             break;
                         case ImageData.ColorChannel.BLUE:
-                            l_result_data.RawData[i, j, 2] = l_min_b;
+                            l_result_data.RawData[i, j, 2] = l_max_b;
                             break;
                     }
 

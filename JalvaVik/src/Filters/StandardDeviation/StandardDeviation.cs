@@ -18,17 +18,15 @@ namespace JalvaVik.Filters.StandardDeviation
         /// </summary>
         public static Color[,] RunFilter(Color[,] a_color_data, int a_aperture)
         {
-            Color[,] ResultData = null;
-
-            ResultData = new Color[a_color_data.GetUpperBound(0) + 1, a_color_data.GetUpperBound(1) + 1];
+            Color[,] ResultData = new Color[a_color_data.GetUpperBound(0) + 1, a_color_data.GetUpperBound(1) + 1];
             Size KernelSize = new Size(a_aperture, a_aperture);
 
-            /* var *MA is the arithmetic average of all the values within the kernel */
+            /* *Mean is the arithmetic average of all the values within the kernel */
             for (int i = 0; i <= a_color_data.GetUpperBound(0); i++)
             {
                 for (int j = 0; j <= a_color_data.GetUpperBound(1); j++)
                 {
-                    double R_MA2 = 0, G_MA2 = 0, B_MA2 = 0;
+                    double RMean = 0, GMean = 0, BMean = 0;
 
                     // The window runs from half the aperture before to half after the pixel. For
                     // aperture 3 at i=5 this is 4..6.
@@ -41,21 +39,21 @@ namespace JalvaVik.Filters.StandardDeviation
                             int kWC = kW.Modulus(a_color_data.GetUpperBound(0) + 1);
                             int kHC = kH.Modulus(a_color_data.GetUpperBound(1) + 1);
 
-                            R_MA2 +=  a_color_data[kWC, kHC].R;
-                            G_MA2 += a_color_data[kWC, kHC].G;
-                            B_MA2 += a_color_data[kWC, kHC].B;
+                            RMean +=  a_color_data[kWC, kHC].R;
+                            GMean += a_color_data[kWC, kHC].G;
+                            BMean += a_color_data[kWC, kHC].B;
                         } // for (int kH = j - KernelSize.Height / 2; kH <= j + KernelSize.Width / 2; ++kH)
                     } // for (int kW = i - KernelSize.Width / 2; kW <= i + KernelSize.Width / 2; ++kW)
 
                     // Dividing by the window area gives the mean. This relies on the loop visiting
                     // Width*Height cells.
-                    R_MA2 /= (KernelSize.Width * KernelSize.Height);
-                    G_MA2 /= (KernelSize.Width * KernelSize.Height);
-                    B_MA2 /= (KernelSize.Width * KernelSize.Height);
+                    RMean /= (KernelSize.Width * KernelSize.Height);
+                    GMean /= (KernelSize.Width * KernelSize.Height);
+                    BMean /= (KernelSize.Width * KernelSize.Height);
 
 
-                    /* Results of the Mathematical expression */
-                    double RCO = 0, GCO = 0, BCO = 0;
+                    /* Sums of the squared differences from the mean */
+                    double RSquareSum = 0, GSquareSum = 0, BSquareSum = 0;
 
                     // Second pass sums squared distances from that mean, so the mean has to be
                     // complete first.
@@ -66,20 +64,20 @@ namespace JalvaVik.Filters.StandardDeviation
                             int kWC = kW.Modulus(a_color_data.GetUpperBound(0) + 1);
                             int kHC = kH.Modulus(a_color_data.GetUpperBound(1) + 1);
 
-                            RCO += Math.Pow(a_color_data[kWC, kHC].R - R_MA2, 2);
-                            GCO += Math.Pow(a_color_data[kWC, kHC].G - G_MA2, 2);
-                            BCO += Math.Pow(a_color_data[kWC, kHC].B - B_MA2, 2);
+                            RSquareSum += Math.Pow(a_color_data[kWC, kHC].R - RMean, 2);
+                            GSquareSum += Math.Pow(a_color_data[kWC, kHC].G - GMean, 2);
+                            BSquareSum += Math.Pow(a_color_data[kWC, kHC].B - BMean, 2);
                         }
                     }
 
                     /* Results of the Standard Deviation calculation */
-                    double RCOS = Math.Pow(RCO / ((KernelSize.Width * KernelSize.Height) - 1.0), 0.5);
-                    double GCOS = Math.Pow(GCO / ((KernelSize.Width * KernelSize.Height) - 1.0), 0.5);
-                    double BCOS = Math.Pow(BCO / ((KernelSize.Width * KernelSize.Height) - 1.0), 0.5);
+                    double RDeviation = Math.Pow(RSquareSum / ((KernelSize.Width * KernelSize.Height) - 1.0), 0.5);
+                    double GDeviation = Math.Pow(GSquareSum / ((KernelSize.Width * KernelSize.Height) - 1.0), 0.5);
+                    double BDeviation = Math.Pow(BSquareSum / ((KernelSize.Width * KernelSize.Height) - 1.0), 0.5);
 
 
                     // Results above 255 are clamped before the byte cast.
-                    ResultData[i, j] = Color.FromArgb(255, (byte)Math.Min(255.0, Math.Max(0.0, RCOS)), (byte)Math.Min(255.0, Math.Max(0.0, GCOS)), (byte)Math.Min(255.0, Math.Max(0.0, BCOS)));
+                    ResultData[i, j] = Color.FromArgb(255, (byte)Math.Min(255.0, Math.Max(0.0, RDeviation)), (byte)Math.Min(255.0, Math.Max(0.0, GDeviation)), (byte)Math.Min(255.0, Math.Max(0.0, BDeviation)));
                 } // for (int j = 0; j <= a_color_data.GetUpperBound(1); j++)
             } // for (int i = 0; i <= a_color_data.GetUpperBound(0); i++)
 
@@ -92,17 +90,15 @@ namespace JalvaVik.Filters.StandardDeviation
         /// </summary>
         public static Color[,] RunFilterAsync(Color[,] a_color_data, int a_aperture)
         {
-            Color[,] ResultData = null;
-
-            ResultData = new Color[a_color_data.GetUpperBound(0) + 1, a_color_data.GetUpperBound(1) + 1];
+            Color[,] ResultData = new Color[a_color_data.GetUpperBound(0) + 1, a_color_data.GetUpperBound(1) + 1];
             Size KernelSize = new Size(a_aperture, a_aperture);
 
-            /* var *MA is the arithmetic average of all the values within the kernel */
+            /* *Mean is the arithmetic average of all the values within the kernel */
             Parallel.For(0, a_color_data.GetUpperBound(0) + 1, (int i) =>
                 {
                     Parallel.For(0, a_color_data.GetUpperBound(1) + 1, (int j) =>
                         {
-                            double R_MA2 = 0, G_MA2 = 0, B_MA2 = 0;
+                            double RMean = 0, GMean = 0, BMean = 0;
 
                             for (int kW = i - KernelSize.Width / 2; kW <= i + KernelSize.Width / 2; ++kW)
                             {
@@ -111,18 +107,18 @@ namespace JalvaVik.Filters.StandardDeviation
                                     int kWC = kW.Modulus(a_color_data.GetUpperBound(0) + 1);
                                     int kHC = kH.Modulus(a_color_data.GetUpperBound(1) + 1);
 
-                                    R_MA2 += a_color_data[kWC, kHC].R;
-                                    G_MA2 += a_color_data[kWC, kHC].G;
-                                    B_MA2 += a_color_data[kWC, kHC].B;
+                                    RMean += a_color_data[kWC, kHC].R;
+                                    GMean += a_color_data[kWC, kHC].G;
+                                    BMean += a_color_data[kWC, kHC].B;
                                 } // for (int kH = j - KernelSize.Height / 2; kH <= j + KernelSize.Width / 2; ++kH)
                             } // for (int kW = i - KernelSize.Width / 2; kW <= i + KernelSize.Width / 2; ++kW)
 
-                            R_MA2 /= (KernelSize.Width * KernelSize.Height);
-                            G_MA2 /= (KernelSize.Width * KernelSize.Height);
-                            B_MA2 /= (KernelSize.Width * KernelSize.Height);
+                            RMean /= (KernelSize.Width * KernelSize.Height);
+                            GMean /= (KernelSize.Width * KernelSize.Height);
+                            BMean /= (KernelSize.Width * KernelSize.Height);
 
-                            /* Results of the Mathematical expression */
-                            double RCO = 0, GCO = 0, BCO = 0;
+                            /* Sums of the squared differences from the mean */
+                            double RSquareSum = 0, GSquareSum = 0, BSquareSum = 0;
 
                             for (int kW = i - KernelSize.Width / 2; kW <= i + KernelSize.Width / 2; ++kW)
                             {
@@ -131,19 +127,19 @@ namespace JalvaVik.Filters.StandardDeviation
                                     int kWC = kW.Modulus(a_color_data.GetUpperBound(0) + 1);
                                     int kHC = kH.Modulus(a_color_data.GetUpperBound(1) + 1);
 
-                                    RCO += Math.Pow(a_color_data[kWC, kHC].R - R_MA2, 2);
-                                    GCO += Math.Pow(a_color_data[kWC, kHC].G - G_MA2, 2);
-                                    BCO += Math.Pow(a_color_data[kWC, kHC].B - B_MA2, 2);
+                                    RSquareSum += Math.Pow(a_color_data[kWC, kHC].R - RMean, 2);
+                                    GSquareSum += Math.Pow(a_color_data[kWC, kHC].G - GMean, 2);
+                                    BSquareSum += Math.Pow(a_color_data[kWC, kHC].B - BMean, 2);
                                 }
                             }
 
                             /* Results of the Standard Deviation calculation */
-                            double RCOS = Math.Pow(RCO / ((KernelSize.Width * KernelSize.Height) - 1.0), 0.5);
-                            double GCOS = Math.Pow(GCO / ((KernelSize.Width * KernelSize.Height) - 1.0), 0.5);
-                            double BCOS = Math.Pow(BCO / ((KernelSize.Width * KernelSize.Height) - 1.0), 0.5);
+                            double RDeviation = Math.Pow(RSquareSum / ((KernelSize.Width * KernelSize.Height) - 1.0), 0.5);
+                            double GDeviation = Math.Pow(GSquareSum / ((KernelSize.Width * KernelSize.Height) - 1.0), 0.5);
+                            double BDeviation = Math.Pow(BSquareSum / ((KernelSize.Width * KernelSize.Height) - 1.0), 0.5);
 
 
-                            ResultData[i, j] = Color.FromArgb(255, (byte)Math.Min(255.0, Math.Max(0.0, RCOS)), (byte)Math.Min(255.0, Math.Max(0.0, GCOS)), (byte)Math.Min(255.0, Math.Max(0.0, BCOS)));
+                            ResultData[i, j] = Color.FromArgb(255, (byte)Math.Min(255.0, Math.Max(0.0, RDeviation)), (byte)Math.Min(255.0, Math.Max(0.0, GDeviation)), (byte)Math.Min(255.0, Math.Max(0.0, BDeviation)));
                         }); // Parallel.For(0, a_color_data.GetUpperBound(1) + 1, (int j) =>
                 }); // Parallel.For(0, a_color_data.GetUpperBound(0) + 1, (int i) =>
 
