@@ -359,16 +359,16 @@ namespace TelriNix
         private List<System.Windows.Point> GetNumberPosList(bool[,] brailleData)
         {
             var posList = new List<System.Windows.Point>();
-            double divceDpiRatio = 25 / DPISetting;
+            double deviceDpiRatio = 25 / DPISetting;
             for(int rowIndex = 0; rowIndex <= brailleData.GetUpperBound(0); rowIndex++)
             {
                 for(int colIndex = 0; colIndex <= brailleData.GetUpperBound(1); colIndex++)
                 {
                     if(brailleData[rowIndex, colIndex])
                     {
-                        double col = colIndex * divceDpiRatio;
+                        double col = colIndex * deviceDpiRatio;
                         col = Math.Round(col, 2);
-                        double row = rowIndex * divceDpiRatio;
+                        double row = rowIndex * deviceDpiRatio;
                         row = Math.Round(row, 2);
                         // Rounding to two places and then to the nearest 0.05 takes, for example,
                         // 10.294 to 10.29 and then to 206 / 20 = 10.3.
@@ -426,7 +426,7 @@ namespace TelriNix
                 string message = string.Empty;
                 newLineSize = 0;
                 // For the silver model at 17, the last 9 lines are left out of the job.
-                for (int i = 0; i < mylines.Length - ((DPISetting == 17 && a_name == "Phoenix (silver)") ? 9 : 0); i++)
+                for (int i = 0; i < mylines.Length - ((DPISetting == 17 && embosserName == "Phoenix (silver)") ? 9 : 0); i++)
                 {
                     // Picks the target line width for the resolution. An unlisted DPISetting
                     // leaves it at 0, and then no padding happens.
@@ -455,7 +455,7 @@ namespace TelriNix
                     // The silver model at resolutions other than 17 and 12, and the gold model at
                     // 17 or 12, get right-aligned lines. For example, at 20 a 100-character line
                     // gets 8 leading spaces to reach 108.
-                    if (((int)DPISetting != 17 && (int)DPISetting != 12 && a_name == "Phoenix (silver)") || ((int)DPISetting == 17 || (int)DPISetting == 12) && a_name == "Phoenix (gold)")
+                    if (((int)DPISetting != 17 && (int)DPISetting != 12 && embosserName == "Phoenix (silver)") || ((int)DPISetting == 17 || (int)DPISetting == 12) && embosserName == "Phoenix (gold)")
                     {
                         if (mylines[i].Length < newLineSize)
                         {
@@ -467,7 +467,7 @@ namespace TelriNix
                 }
 
                 // The silver model at 17 gets two extra lines that each hold one space.
-                if (DPISetting == 17 && a_name == "Phoenix (silver)")
+                if (DPISetting == 17 && embosserName == "Phoenix (silver)")
                 {
                     message += " \r\n \r\n";
                 }
@@ -476,7 +476,7 @@ namespace TelriNix
 
                 // The job ends with optional trailers in this order: a form feed for every model
                 // but silver, ESC ']' at 12, then always 0x1A.
-                if (a_name != "Phoenix (silver)")
+                if (embosserName != "Phoenix (silver)")
                 {
                     message += '\x0C'.ToString();
                 }
@@ -500,7 +500,7 @@ namespace TelriNix
                 switch ((int)DPISetting)
                 {
                     case 12:
-                        if (a_name == "Phoenix (gold)")
+                        if (embosserName == "Phoenix (gold)")
                         {
                             configMessage = beginFormat + "K@" + beginFormat + "iB" + beginFormat + "W@" + beginFormat + "T" + (((char)(64 + FormSize.Y)).ToString(usa)) + beginFormat + "Fgg0" + beginFormat + "F2" + dotintensity.ToString(usa) + endLine + endLine + endFrame;
                         }
@@ -510,7 +510,7 @@ namespace TelriNix
                         }
                         break;
                     case 17:
-                        if (a_name == "Phoenix (gold)")
+                        if (embosserName == "Phoenix (gold)")
                         {
                             configMessage = beginFormat + "K@" + beginFormat + "iB" + beginFormat + "W@" + beginFormat + "T" + (((char)(64 + FormSize.Y)).ToString(usa)) + beginFormat + "Fgg1" + beginFormat + "F2" + dotintensity.ToString(usa) + endLine + endLine + endFrame;
                         }
@@ -520,7 +520,7 @@ namespace TelriNix
                         }
                         break;
                     case 20:
-                        if (a_name == "Phoenix (gold)")
+                        if (embosserName == "Phoenix (gold)")
                         {
                             configMessage = beginFormat + "K@" + beginFormat + "T" + (((char)(64 + FormSize.Y)).ToString(usa)) + beginFormat + "W@" + beginFormat + "Fgg2" + beginFormat + "F1" + dotintensity.ToString(usa) + endLine + endLine + endFrame;
                         }
@@ -530,7 +530,7 @@ namespace TelriNix
                         }
                         break;
                     case 25:
-                        if (a_name == "Phoenix (gold)")
+                        if (embosserName == "Phoenix (gold)")
                         {
                             configMessage = beginFormat + "K@" + beginFormat + "T" + (((char)(64 + FormSize.Y)).ToString(usa)) + beginFormat + "W@" + beginFormat + "Fgg3" + beginFormat + "F1" + dotintensity.ToString(usa) + endLine + endLine + endFrame;
                         }
@@ -540,7 +540,7 @@ namespace TelriNix
                         }
                         break;
                     case 50:
-                        if (a_name == "Phoenix (gold)")
+                        if (embosserName == "Phoenix (gold)")
                         {
                             configMessage = beginFormat + "K@" + beginFormat + "T" + (((char)(64 + FormSize.Y)).ToString(usa)) + beginFormat + "W@" + beginFormat + "Fgg5" + beginFormat + "F1" + dotintensity.ToString(usa) + endLine + endLine + endFrame;
                         }
@@ -550,7 +550,7 @@ namespace TelriNix
                         }
                         break;
                     case 100:
-                        if (a_name == "Phoenix (gold)")
+                        if (embosserName == "Phoenix (gold)")
                         {
                             configMessage = beginFormat + "K@" + beginFormat + "T" + (((char)(64 + FormSize.Y)).ToString(usa)) + beginFormat + "W@" + beginFormat + "Fgg6" + beginFormat + "F1" + dotintensity.ToString(usa) + endLine + endLine + endFrame;
                         }
@@ -564,14 +564,14 @@ namespace TelriNix
                 System.Windows.Forms.PrintDialog pd = new System.Windows.Forms.PrintDialog() { AllowPrintToFile = false };
                 // Every model but silver gets the header at the front of the job. Silver gets it
                 // as a separate job sent first.
-                if (a_name != "Phoenix (silver)")
+                if (embosserName != "Phoenix (silver)")
                 {
                     message = configMessage + message;
                 }
                 // For these three models the character grid is replaced entirely: the job becomes
                 // a header followed by one "x:y" dot position per line with two decimals, ending
                 // in ';'.
-                if (a_name == "ETC Romeo 60" || a_name == "ETC Juliet 120" || a_name == "APH PageBlaster")
+                if (embosserName == "ETC Romeo 60" || embosserName == "ETC Juliet 120" || embosserName == "APH PageBlaster")
                 {
                     var posList = GetNumberPosList(braildata);
                     string number = string.Empty;
@@ -603,7 +603,7 @@ namespace TelriNix
                     if (pd.PrinterSettings.PrintToFile == false)
                     {
                         // The silver header is sent once, ahead of all copies.
-                        if (a_name == "Phoenix (silver)")
+                        if (embosserName == "Phoenix (silver)")
                         {
                             DalleRix.PrintHandler.SendStringToPrinter(pd.PrinterSettings.PrinterName, configMessage, "Phoenix Emboss Configurations");
                         }
@@ -632,7 +632,7 @@ namespace TelriNix
         }
         #endregion
 
-        #region Crap
+        #region Zoom
         protected void ZoomIn()
         {
             // Only moves the selection; ZoomLevel_SelectionChanged applies the new zoom.

@@ -594,10 +594,10 @@ namespace TelriNix
 
 			// Only the listed embosser names may choose .prn or any file; every other printer sees
 			// only the .eet filter.
-			if (a_name.Contains("Phoenix") ||
-				a_name.Equals("ETC Romeo 60", StringComparison.InvariantCultureIgnoreCase) ||
-				a_name.Equals("ETC Juliet 120", StringComparison.InvariantCultureIgnoreCase) ||
-				a_name.Equals("APH PageBlaster", StringComparison.InvariantCultureIgnoreCase))
+			if (embosserName.Contains("Phoenix") ||
+				embosserName.Equals("ETC Romeo 60", StringComparison.InvariantCultureIgnoreCase) ||
+				embosserName.Equals("ETC Juliet 120", StringComparison.InvariantCultureIgnoreCase) ||
+				embosserName.Equals("APH PageBlaster", StringComparison.InvariantCultureIgnoreCase))
 			{
 				fd.Filter = "All Files (*.*)|*.*|Braille Graphics File (*.eet)|*.eet|PRN tactile graphic(*.prn)|*.prn";
 			}
@@ -622,10 +622,10 @@ namespace TelriNix
 					// converted page has an entry.
 					Page.IsEnabled = false;
 					Page.Items.Clear();
-					if (!a_name.Contains("Phoenix") &&
-						!a_name.Equals("ETC Romeo 60", StringComparison.InvariantCultureIgnoreCase) && 
-						!a_name.Equals("ETC Juliet 120", StringComparison.InvariantCultureIgnoreCase) &&
-						!a_name.Equals("APH PageBlaster", StringComparison.InvariantCultureIgnoreCase))
+					if (!embosserName.Contains("Phoenix") &&
+						!embosserName.Equals("ETC Romeo 60", StringComparison.InvariantCultureIgnoreCase) && 
+						!embosserName.Equals("ETC Juliet 120", StringComparison.InvariantCultureIgnoreCase) &&
+						!embosserName.Equals("APH PageBlaster", StringComparison.InvariantCultureIgnoreCase))
 					{
 						MessageBox.Show("You must have a Phoenix embosser in order to emboss prn files.");
 						tr.Close();
@@ -641,21 +641,21 @@ namespace TelriNix
 					string tmpstr = Encoding.GetEncoding(1252).GetString(fileBytes);
 					// The converter's second argument is 1 for the one exact embosser name tested
 					// and 2 for every other accepted name.
-					mynewString = Convertors.Convert.doConversion(tmpstr, Convert.ToInt32(a_name == "Phoenix (silver)" ? 1 : 2));
+					prnPages = Convertors.Convert.doConversion(tmpstr, Convert.ToInt32(embosserName == "Phoenix (silver)" ? 1 : 2));
 					// A page wider than 12 inches: the converter has shown why, and nothing is opened.
-					if (mynewString.Contains("Error"))
+					if (prnPages.Contains("Error"))
 						return;
 					// Drops 8 characters from the start and 2 from the end of the first page; a
 					// 30-character page keeps characters 8 to 27. This branch then returns without
 					// drawing the page.
-					checkstr = mynewString[0].Substring(8, mynewString[0].Length - 10);
-					for (int af = 0; af < mynewString.Count; af++)
+					checkstr = prnPages[0].Substring(8, prnPages[0].Length - 10);
+					for (int af = 0; af < prnPages.Count; af++)
 					{
 						Page.Items.Add((af + 1).ToString());
 					}
 					Page.IsEnabled = true;
 					Page.SelectedIndex = 0;
-					if (mynewString.Count > 1)
+					if (prnPages.Count > 1)
 						Page.Visibility = Visibility.Visible;
 					return;
 				}
@@ -683,9 +683,9 @@ namespace TelriNix
 						double dpi = Convert.ToDouble(setup[1], ui);
 						// Above 17, a printer whose name lacks the required word is refused and
 						// the file is not loaded, so the page keeps its DPI.
-						if (a_name.Contains("Phoenix") == false && dpi > 17)
+						if (embosserName.Contains("Phoenix") == false && dpi > 17)
 						{
-							MessageBox.Show("You cannot emboss High resolutions on a " + a_name);
+							MessageBox.Show("You cannot emboss High resolutions on a " + embosserName);
 							return;
 						}
 						DPISetting = dpi;
@@ -782,7 +782,7 @@ namespace TelriNix
 			resizeForm.paperSize = FormSize;
 			// f_resize is a new dialog each time, so the static fields set above are what carry
 			// the old settings into it.
-			f_resize = new resizeForm(a_name);
+			f_resize = new resizeForm(embosserName);
 			f_resize.ShowDialog();
 			if (f_resize.DialogResult == System.Windows.Forms.DialogResult.OK)
 			{
@@ -819,7 +819,7 @@ namespace TelriNix
 		{
 			CultureInfo ui = new CultureInfo(Thread.CurrentThread.CurrentUICulture.Name);
 			ui.NumberFormat.NumberDecimalSeparator = ".";
-			bool[,] thisybytes=null;
+			bool[,] raisedDots=null;
 			SaveFileDialog fd = new SaveFileDialog();
 			fd.Filter = "Braille Graphics File (*.eet)|*.eet";
 			fd.AddExtension = true;
@@ -842,8 +842,8 @@ namespace TelriNix
 					}
 					StreamWriter tr = new StreamWriter(fd.FileName);
 					EnhancedBitmap ImageFormat = new EnhancedBitmap((Bitmap)BrailleDisplayPanel.Image);
-					thisybytes = ((Bitmap)BrailleDisplay.FromRowsAndColumns(BrailleDisplayPanel.Image)).GetData().ToDots(128);
-					string EETstr = ConvertToAscii(thisybytes);
+					raisedDots = ((Bitmap)BrailleDisplay.FromRowsAndColumns(BrailleDisplayPanel.Image)).GetData().ToDots(128);
+					string EETstr = ConvertToAscii(raisedDots);
 					string setupstr = "settings,";
 					// DPI, page size and dot intensity use the "." culture so Open_Click can parse
 					// them back with the same rule.
@@ -854,7 +854,7 @@ namespace TelriNix
 					IFormatter formatter = new BinaryFormatter();
 					using (MemoryStream memstream = new MemoryStream())
 					{
-						formatter.Serialize(memstream, thisybytes);
+						formatter.Serialize(memstream, raisedDots);
 						userdots = System.Convert.ToBase64String(memstream.ToArray());
 					}
 					string writestr = setupstr + EETstr;
@@ -876,8 +876,8 @@ namespace TelriNix
 		#endregion
 		#region Emboss Type 1
 		/// <summary>
-		/// Offers to save unsaved changes, then shows the emboss form f and attaches f_FormClosing
-		/// to its closing event.
+		/// Offers to save unsaved changes, then shows multiPictureForm and attaches
+		/// multiPictureForm_FormClosing to its closing event.
 		/// </summary>
 		public void MGEmboss_Click(object sender, System.Windows.RoutedEventArgs e)
 		{
@@ -891,8 +891,8 @@ namespace TelriNix
 					Save_Click(sender, rr);
 				}
 			}
-			((Control)f).Show();
-			((Form)f).FormClosing += f_FormClosing;
+			multiPictureForm.Show();
+			multiPictureForm.FormClosing += multiPictureForm_FormClosing;
 		}
 		#endregion
 		#region Exit Type 1

@@ -755,9 +755,9 @@ namespace TelriNix
             // leading and 2 trailing characters, e.g. a 30-character entry yields its characters 8
             // to 27. The same text is decoded for both the saved and the displayed image.
             bdp.Image = BrailleDisplay.InputToImage
-                (mynewString[Page.SelectedIndex].Substring(8, (mynewString[Page.SelectedIndex].Length - 10)));
+                (prnPages[Page.SelectedIndex].Substring(8, (prnPages[Page.SelectedIndex].Length - 10)));
 
-            BrailleDisplayPanel.Image = BrailleDisplay.InputToImage(mynewString[Page.SelectedIndex].Substring(8, (mynewString[Page.SelectedIndex].Length-10)));
+            BrailleDisplayPanel.Image = BrailleDisplay.InputToImage(prnPages[Page.SelectedIndex].Substring(8, (prnPages[Page.SelectedIndex].Length-10)));
             // Clearing UndoStack keeps undo from reaching images made on another page.
             // PreserveBackup makes the new page SourceImage and the base for previews, and PushUndo
             // then records it.

@@ -399,8 +399,8 @@ namespace TelriNix
 				// Each pattern box is 50 by 50, laid out on a 3 by 3 grid with a 70-pixel step
 				// from (6,5), so the columns sit at left 6, 76 and 146 and the rows at top 5, 75
 				// and 145.
-				int bc = 50;
-				int br = 50;
+				int boxWidth = 50;
+				int boxHeight = 50;
 				FillsWindow.Width = 211;
 				FillsWindow.Height = 302;
 				FillsWindow.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
@@ -412,8 +412,8 @@ namespace TelriNix
 				FillsWindow.Top = (int)EditDisplay.Top;
 				FillsWindow.Left = (int)EditDisplay.Left;
 				pbWave.Name = "pbw";
-				pbWave.Height = br;
-				pbWave.Width = bc;
+				pbWave.Height = boxHeight;
+				pbWave.Width = boxWidth;
 				pbWave.Top = 5;
 				pbWave.Left = 6;
 				// Each resource image is scaled to a 36 by 36 thumbnail inside the 50-pixel box.
@@ -795,12 +795,12 @@ namespace TelriNix
 		public void RightdownKey(object sender, ExecutedRoutedEventArgs e)
 		{
 			RoutedEventArgs x = new RoutedEventArgs();
-			RightDonw_Click(sender, x);
+			RightDown_Click(sender, x);
 		}
 		/// <summary>
 		/// Forwards to RightDown, which the palette's "pbr" box also calls.
 		/// </summary>
-		protected void RightDonw_Click(object sender, RoutedEventArgs e)
+		protected void RightDown_Click(object sender, RoutedEventArgs e)
 		{
 			RightDown();
 		}

@@ -184,10 +184,10 @@ namespace TelriNix
         /// Copied from the selected embosser's Name; Emboss compares it with three model names to
         /// decide whether to send a coordinate list instead of text.
         /// </summary>
-        protected string a_name;
+        protected string embosserName;
 
         #region Window Properties
-        protected System.Collections.Generic.List<string> mynewString = new System.Collections.Generic.List<string>();
+        protected System.Collections.Generic.List<string> prnPages = new System.Collections.Generic.List<string>();
         bool Click_Occured = true;
         /// <summary>
         /// Makes Grid_size_Changed swallow the first selection change of Grid_Size, so only later
@@ -195,12 +195,13 @@ namespace TelriNix
         /// </summary>
         bool first_time_through = true;
         /// <summary>
-        /// Multi-picture form whose lister and multiselected flag f_FormClosing reads to start a
-        /// batch.
+        /// Multi-picture form whose lister and multiselected flag multiPictureForm_FormClosing reads
+        /// to start a batch.
         /// </summary>
-        public multipicdisplay.MultiPictureForm f = new multipicdisplay.MultiPictureForm();
+        public multipicdisplay.MultiPictureForm multiPictureForm = new multipicdisplay.MultiPictureForm();
         /// <summary>
-        /// Files chosen for batch embossing; f_FormClosing fills it and Emboss walks it.
+        /// Files chosen for batch embossing; multiPictureForm_FormClosing fills it and Emboss walks
+        /// it.
         /// </summary>
         List<FulleFileName> lister = new List<FulleFileName>();
         #endregion
@@ -278,7 +279,7 @@ namespace TelriNix
         /// </summary>
         public BrailleEditDisplay(System.Windows.Media.Imaging.WriteableBitmap a_source_image, System.Windows.Point a_embossable_dimensions, System.Windows.Point a_margins, double a_dpi_setting, System.Windows.Point a_form_size, bool a_high_definition_mode, DalleRix.Embosser a_selected_embosser, DalleRix.InstalledUnit a_selected_unit)
         {
-            a_name = a_selected_embosser.Name;
+            embosserName = a_selected_embosser.Name;
             this.EmbossableArea = a_embossable_dimensions;
             this.Margins = a_margins;
             int dpi_int_part = (int)a_dpi_setting;
@@ -335,7 +336,7 @@ namespace TelriNix
             this.PushUndo();
             // When the DPI setting has integer part 20 and tenths 1 or 2, the window calls
             // Open_Click at once with the string sender "prnFiles".
-            if (dpi_int_part == MAX_STACK_DEPTH)
+            if (dpi_int_part == 20)
             {
                 if (dpi_fract_part == 1 || dpi_fract_part == 2)
                 {
@@ -349,18 +350,18 @@ namespace TelriNix
 
 
         /// <summary>
-        /// Only when f.multiselected is set does this collect the checked entries into lister,
-        /// clear the flag, cancel the close so the form is hidden instead, and run the batch; in
-        /// every case f.lister is cleared afterwards.
+        /// Only when multiPictureForm.multiselected is set does this collect the checked entries
+        /// into lister, clear the flag, cancel the close so the form is hidden instead, and run the
+        /// batch; in every case multiPictureForm.lister is cleared afterwards.
         /// </summary>
-        private void f_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
+        private void multiPictureForm_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
         {
             lister.Clear();
             FulleFileName fFileName = new FulleFileName();
-            if (f.multiselected == true)
+            if (multiPictureForm.multiselected == true)
             {
                 int count = 1;
-                foreach (multipicdisplay.MultiPictureForm.FulleFileName set in f.lister)
+                foreach (multipicdisplay.MultiPictureForm.FulleFileName set in multiPictureForm.lister)
                 {
                     if (set.checkedbox == true)
                     {
@@ -377,19 +378,19 @@ namespace TelriNix
                         count++;
                     }
                 }
-                f.multiselected = false;
+                multiPictureForm.multiselected = false;
                 // Cancelling the close keeps the form object alive so it can be shown again.
                 e.Cancel = true;
-                f.Hide();
+                multiPictureForm.Hide();
                 // Runs while lister holds the checked files; the print dialog it opens is modal,
                 // so this handler waits for the whole batch.
                 Emboss();
             }
-            if (f.Visible == true)
+            if (multiPictureForm.Visible == true)
             {
-                f.Hide();
+                multiPictureForm.Hide();
             }
-            f.lister.Clear();
+            multiPictureForm.lister.Clear();
             lister.Reverse();
         }
 
@@ -406,8 +407,8 @@ namespace TelriNix
             // parses as 2.5 even where the culture uses ','.
             System.Globalization.CultureInfo MyCulture = new System.Globalization.CultureInfo(System.Threading.Thread.CurrentThread.CurrentUICulture.Name);
             MyCulture.NumberFormat.NumberDecimalSeparator = ".";
-            System.Windows.Forms.PrintDialog PrintPrintDialog = new System.Windows.Forms.PrintDialog();
-            DR = PrintPrintDialog.ShowDialog();
+            System.Windows.Forms.PrintDialog printDialog = new System.Windows.Forms.PrintDialog();
+            DR = printDialog.ShowDialog();
             // Cancel ends the batch before any file is read.
             if (DR == System.Windows.Forms.DialogResult.Cancel)
                 return;
@@ -417,20 +418,20 @@ namespace TelriNix
                 {
                     string content = string.Empty;
                     string fileText = string.Empty;
-                    string content2 = string.Empty;
+                    string dotData = string.Empty;
                     const string myTag = "[DOTS]";
                     // The path is directory, name and extension joined with nothing in between, so
                     // the directory must end with a separator and the extension must carry its
                     // dot.
                     System.IO.StreamReader myReader = new System.IO.StreamReader(MyFile.directory + MyFile.filename + MyFile.extension);
                     content = EvvoLor.Cryptography.DecryptString(myReader.ReadToEnd());
-                    // Text after the tag becomes content2 and text before it stays in content:
-                    // "abc[DOTS]xyz" gives myLocation 3, then 9, content2 "xyz" and content "abc".
+                    // Text after the tag becomes dotData and text before it stays in content:
+                    // "abc[DOTS]xyz" gives myLocation 3, then 9, dotData "xyz" and content "abc".
                     int myLocation = content.IndexOf(myTag);
                     if (myLocation != -1)
                     {
                         myLocation += myTag.Length;
-                        content2 = content.Substring(myLocation);
+                        dotData = content.Substring(myLocation);
                         content = content.Remove(myLocation - myTag.Length);
                     }
                     myReader.Close();
@@ -471,10 +472,10 @@ namespace TelriNix
                     // GetEncoding(0) is the system ANSI code page; decoding the bytes as ASCII
                     // turns every byte above 127 into '?'.
                     fileText = ascii.GetString(Encoding.Convert(Encoding.GetEncoding(0), Encoding.GetEncoding(0), Encoding.GetEncoding(0).GetBytes(fileText)));
-                    string[] emptyLines = fileText.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] fileLines = fileText.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
                     fileText = string.Empty;
                     int width = 0;
-                    for (int l = 0; l < emptyLines.Length; l++)
+                    for (int l = 0; l < fileLines.Length; l++)
                     {
                         // Line width in characters for each DPI integer part; any other value
                         // leaves width at 0, so lines are not padded.
@@ -498,29 +499,29 @@ namespace TelriNix
                         }
                         // Shorter lines are padded with leading spaces so they end at the right
                         // edge: at DPI 25 a 100-character line gets 35 spaces.
-                        if (emptyLines[l].Length < width)
+                        if (fileLines[l].Length < width)
                         {
-                            string spaces = new string(' ', width - emptyLines[l].Length);
-                            emptyLines[l] = spaces + emptyLines[l];
+                            string spaces = new string(' ', width - fileLines[l].Length);
+                            fileLines[l] = spaces + fileLines[l];
                         }
-                        fileText += emptyLines[l] + '\r' + '\n';
+                        fileText += fileLines[l] + '\r' + '\n';
                     }
                     // A form feed (character 12) is added when the file has fewer lines than the
                     // page holds, which is FormSize.X divided by the line pitch: 11.5 / 0.12 gives
                     // 95 lines, so a 90-line file gets one.
                     if (DPISetting == 25d)
                     {
-                        if (emptyLines.Count() < (int)(FormSize.X / 0.12))
+                        if (fileLines.Count() < (int)(FormSize.X / 0.12))
                             fileText += Convert.ToChar(12).ToString();
                     }
                     if (DPISetting == 20d)
                     {
-                        if (emptyLines.Count() < (int)(FormSize.X / 0.15))
+                        if (fileLines.Count() < (int)(FormSize.X / 0.15))
                             fileText += Convert.ToChar(12).ToString();
                     }
                     if (DPISetting <= 17d) //16.66 is not equal to 17, so compare with <=
                     {
-                        if (emptyLines.Count() < (int)(FormSize.X / 0.18))
+                        if (fileLines.Count() < (int)(FormSize.X / 0.18))
                             fileText += Convert.ToChar(12).ToString();
                     }
 
@@ -569,14 +570,14 @@ namespace TelriNix
                     fileText = DotsConfig + fileText;
                     // For these three embosser names the page text is discarded and replaced by a
                     // header plus a list of dot positions.
-                    if (a_name == "ETC Romeo 60" || a_name == "ETC Juliet 120" || a_name == "APH PageBlaster")
+                    if (embosserName == "ETC Romeo 60" || embosserName == "ETC Juliet 120" || embosserName == "APH PageBlaster")
                     {
                         bool[,] raisedDots = null;
-                        if (!string.IsNullOrEmpty(content2))
+                        if (!string.IsNullOrEmpty(dotData))
                         {
                             // The dot data is Base64; when it is absent or not the expected array,
                             // raisedDots stays null before it is passed on.
-                            raisedDots = ReadRaisedDots(System.Convert.FromBase64String(content2));
+                            raisedDots = ReadRaisedDots(System.Convert.FromBase64String(dotData));
                         }
                         System.Collections.Generic.List<System.Windows.Point> lineSet = GetNumberPosList(raisedDots);
                         string numbers = string.Empty;
@@ -599,15 +600,15 @@ namespace TelriNix
                         fileText = DotsConfig + numbers;
                     }
                     // Copy count and print-job name come from the file entry.
-                    PrintPrintDialog.PrinterSettings.Copies = (short)MyFile.copies;
-                    PrintPrintDialog.PrinterSettings.PrintFileName = MyFile.filename;
+                    printDialog.PrinterSettings.Copies = (short)MyFile.copies;
+                    printDialog.PrinterSettings.PrintFileName = MyFile.filename;
                     // When the chosen printer has this one name, Emboss returns at once, so this
                     // file and every remaining file are not sent.
-                    if (PrintPrintDialog.PrinterSettings.PrinterName == "Index Basic-D V4")
+                    if (printDialog.PrinterSettings.PrinterName == "Index Basic-D V4")
                         return;
                     // The text is sent once per copy in this loop.
-                    for (int c = 0; c < PrintPrintDialog.PrinterSettings.Copies; c++)
-                        DalleRix.PrintHandler.SendStringToPrinter(PrintPrintDialog.PrinterSettings.PrinterName, fileText, MyFile.filename);
+                    for (int c = 0; c < printDialog.PrinterSettings.Copies; c++)
+                        DalleRix.PrintHandler.SendStringToPrinter(printDialog.PrinterSettings.PrinterName, fileText, MyFile.filename);
                 }
             }
         }

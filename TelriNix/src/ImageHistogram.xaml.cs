@@ -74,7 +74,7 @@ namespace TelriNix
 
         protected void UpdateInterface()
         {
-            System.Drawing.Color[,] a = new System.Drawing.Color[((WriteableBitmap)HistogramDisplay.Source).PixelWidth, ((WriteableBitmap)HistogramDisplay.Source).PixelHeight];
+            System.Drawing.Color[,] pixels = new System.Drawing.Color[((WriteableBitmap)HistogramDisplay.Source).PixelWidth, ((WriteableBitmap)HistogramDisplay.Source).PixelHeight];
             double max_value = 0;
             for (int i = 0; i < 256; i++)
                 if (HistogramData[i] > max_value)
@@ -83,16 +83,16 @@ namespace TelriNix
             // 256, a bin at half the maximum fills rows 128 to 255.
             for (int i = 0; i < 256; i++)
                 for (int j = (int)(((WriteableBitmap)HistogramDisplay.Source).PixelHeight - (HistogramData[i] / max_value * ((WriteableBitmap)HistogramDisplay.Source).PixelHeight)); j < ((WriteableBitmap)HistogramDisplay.Source).PixelHeight; j++)
-                    a[i, j] = System.Drawing.Color.DarkBlue;
+                    pixels[i, j] = System.Drawing.Color.DarkBlue;
 
             for (int i = 0; i < ((WriteableBitmap)HistogramDisplay.Source).PixelHeight; i++)
-                a[ThresholdValue, i] = System.Drawing.Color.Red;
+                pixels[ThresholdValue, i] = System.Drawing.Color.Red;
             // Drawn after the red line, so the green slider line covers it when both are at the
             // same level.
             for (int i = 0; i < ((WriteableBitmap)HistogramDisplay.Source).PixelHeight; i++)
-                a[(int)CustomThresholdSlider.Value, i] = System.Drawing.Color.Green;
+                pixels[(int)CustomThresholdSlider.Value, i] = System.Drawing.Color.Green;
 
-            ((WriteableBitmap)HistogramDisplay.Source).SetData(a);
+            ((WriteableBitmap)HistogramDisplay.Source).SetData(pixels);
         }
 
         protected void Window_Loaded(object sender, RoutedEventArgs e)
@@ -105,7 +105,7 @@ namespace TelriNix
             UpdateInterface();
         }
 
-        protected void SumbitCustomThreshold_Click(object sender, System.Windows.RoutedEventArgs e)
+        protected void SubmitCustomThreshold_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             UsingCustomThreshold = true;
 

@@ -18,16 +18,16 @@ namespace TelriNix
 	public partial class VerticalRuler : UserControl
 	{
 		/// <summary>
-		/// m_length holds IntervalCount and m_interval_length holds IntervalLength.
+		/// m_interval_count holds IntervalCount and m_interval_length holds IntervalLength.
 		/// </summary>
-		protected double m_length, m_interval_length;
+		protected double m_interval_count, m_interval_length;
 		public double IntervalCount
 		{
 			get {
-				return m_length;
+				return m_interval_count;
 			}
 			set {
-				this.m_length = value;
+				this.m_interval_count = value;
 				// Ticks and small steps are a quarter interval, and large steps are one interval;
 				// a count of 0 is treated as 1. Example: Maximum 10 and count 8 give a tick of
 				// 0.3125 and a large step of 1.25. This setter does not redraw, so set the count

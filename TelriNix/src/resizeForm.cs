@@ -17,7 +17,7 @@ namespace TelriNix
 	public class resizeForm : Form
 	{
 		protected PaperSizeLibrary AvailablePaperSizes;
-		private string a_name;
+		private string embosserName;
 		public static Point EmbossableArea;
 		public static double DPISetting;
 		public static Point paperSize;
@@ -30,12 +30,12 @@ namespace TelriNix
 		private System.Windows.Forms.Label paper;
 		private System.Windows.Forms.Label dpi;
 
-		public resizeForm(string a_name1)
+		public resizeForm(string a_name)
 		{
 			InitializeComponent();
-			// Must come before LoadDPISettings, which reads a_name; a null name would make its
+			// Must come before LoadDPISettings, which reads embosserName; a null name would make its
 			// Contains calls throw.
-			a_name  = a_name1;
+			embosserName = a_name;
 			// Selection is deferred to Shown, when both lists are filled and the culture field is
 			// set.
 			this.Shown += new System.EventHandler(resizeForm_Shown);
@@ -85,7 +85,7 @@ namespace TelriNix
 			paperSizes.SelectedIndex = paperSizes.FindStringExact(Size);
 			// If the stored DPI equals this embosser's recommended value, the "Recommended" entry
 			// is chosen instead of the number.
-			if (Convert.ToDouble(DPI, _cultureInfo) == GetHighDefinitionDPI(a_name))
+			if (Convert.ToDouble(DPI, _cultureInfo) == GetHighDefinitionDPI(embosserName))
             {
 				DPI = "Recommended";
 			}
@@ -109,26 +109,26 @@ namespace TelriNix
 		protected void LoadDPISettings()
 		{
 			this.resolution.Items.Clear();
-			if ((this.a_name == "Trident" || this.a_name == "Cyclone"))
+			if ((this.embosserName == "Trident" || this.embosserName == "Cyclone"))
 			{
                 this.resolution.Items.Clear();
                 this.resolution.Items.Insert(0, "Recommended");
                 this.resolution.Items.Insert(1, "12.50");
                 this.resolution.Items.Insert(2, "17.00");
             }
-			if (this.a_name.Contains("Phoenix"))
+			if (this.embosserName.Contains("Phoenix"))
 			{
                 this.resolution.Items.Clear();
                 this.resolution.Items.Insert(0, "Recommended");
                 this.resolution.Items.Insert(1, "20.00");
                 this.resolution.Items.Insert(2, "25.00");
             }
-			if (this.a_name.ToString() == "Phoenix (gold)")
+			if (this.embosserName.ToString() == "Phoenix (gold)")
 			{
 				this.resolution.Items.Insert(3, "17.00");
 				this.resolution.Items.Insert(4, "12.50");
 			}
-			if (this.a_name.Contains("ETC Romeo 60") || this.a_name.Contains("ETC Juliet 120"))
+			if (this.embosserName.Contains("ETC Romeo 60") || this.embosserName.Contains("ETC Juliet 120"))
 			{
                 this.resolution.Items.Clear();
 				this.resolution.Items.Add("Recommended");
@@ -137,7 +137,7 @@ namespace TelriNix
 				this.resolution.Items.Add("20.00");
 				this.resolution.Items.Add("25.00");
 			}
-			if (this.a_name.Contains("APH PageBlaster"))
+			if (this.embosserName.Contains("APH PageBlaster"))
 			{
                 this.resolution.Items.Clear();
                 this.resolution.Items.Insert(0, "Recommended");
@@ -152,17 +152,17 @@ namespace TelriNix
 		}
 
 		/// <summary>
-		/// Case-insensitive name lookup, tested against the field a_name: 12.5 for the Index, ETC
+		/// Case-insensitive name lookup, tested against the field embosserName: 12.5 for the Index, ETC
 		/// and APH models, 17 for Cyclone and Trident, and 20 for anything else.
 		/// </summary>
 		private double GetHighDefinitionDPI(string name)
         {
-            return a_name.Equals("Index Basic-D V4", StringComparison.InvariantCultureIgnoreCase) ||
-                   a_name.Equals("ETC Romeo 60", StringComparison.InvariantCultureIgnoreCase) ||
-                   a_name.Equals("ETC Juliet 120", StringComparison.InvariantCultureIgnoreCase) ||
-                   a_name.Equals("APH PageBlaster", StringComparison.InvariantCultureIgnoreCase) ? 12.5 :
-                   a_name.Equals("Cyclone", StringComparison.InvariantCultureIgnoreCase) ||
-                   a_name.Equals("Trident", StringComparison.InvariantCultureIgnoreCase) ? 17 : 20;
+            return embosserName.Equals("Index Basic-D V4", StringComparison.InvariantCultureIgnoreCase) ||
+                   embosserName.Equals("ETC Romeo 60", StringComparison.InvariantCultureIgnoreCase) ||
+                   embosserName.Equals("ETC Juliet 120", StringComparison.InvariantCultureIgnoreCase) ||
+                   embosserName.Equals("APH PageBlaster", StringComparison.InvariantCultureIgnoreCase) ? 12.5 :
+                   embosserName.Equals("Cyclone", StringComparison.InvariantCultureIgnoreCase) ||
+                   embosserName.Equals("Trident", StringComparison.InvariantCultureIgnoreCase) ? 17 : 20;
         }
 
 		private void resolution_SelectedIndexChanged(object sender, EventArgs e)
@@ -176,15 +176,15 @@ namespace TelriNix
             // not be reselected on Shown.
             if(((string) resolution.SelectedItem).Contains("Recommended"))
             {
-                if (a_name.Equals("Index Basic-D V4", StringComparison.InvariantCultureIgnoreCase) ||
-                    a_name.Equals("ETC Romeo 60", StringComparison.InvariantCultureIgnoreCase) ||
-                    a_name.Equals("ETC Juliet 120", StringComparison.InvariantCultureIgnoreCase) ||
-                    a_name.Equals("APH PageBlaster", StringComparison.InvariantCultureIgnoreCase))
+                if (embosserName.Equals("Index Basic-D V4", StringComparison.InvariantCultureIgnoreCase) ||
+                    embosserName.Equals("ETC Romeo 60", StringComparison.InvariantCultureIgnoreCase) ||
+                    embosserName.Equals("ETC Juliet 120", StringComparison.InvariantCultureIgnoreCase) ||
+                    embosserName.Equals("APH PageBlaster", StringComparison.InvariantCultureIgnoreCase))
                 {
                     DPISetting = 12.5;
                 }
-                else if (a_name.Equals("Cyclone", StringComparison.InvariantCultureIgnoreCase) ||
-                        a_name.Equals("Trident", StringComparison.InvariantCultureIgnoreCase))
+                else if (embosserName.Equals("Cyclone", StringComparison.InvariantCultureIgnoreCase) ||
+                        embosserName.Equals("Trident", StringComparison.InvariantCultureIgnoreCase))
                 {
                     DPISetting = 17;
                 }
