@@ -328,7 +328,7 @@ namespace TelriNix
                     // Adding 32 moves cell values 0 to 63 into characters 32 to 95; the value 33
                     // above becomes 65, 'A'.
                     toconvert += 32;
-                    result.Append(((char)toconvert).ToString());
+                    result.Append((char)toconvert);
                 }
                 result.Append("\r\n");
             }
@@ -401,7 +401,7 @@ namespace TelriNix
             {
                 bool[,] braildata;
                 var ditheredBitmap = JalvaVik.Extensions.BitmapEX.GetData(BrailleDisplay.FromRowsAndColumns(BrailleDisplayPanel.Image) as Bitmap);
-                braildata = JalvaVik.BrailleTools.ToDots(ditheredBitmap, (byte)(128));
+                braildata = JalvaVik.BrailleTools.ToDots(ditheredBitmap, 128);
                 string textview2 = ConvertToAscii(braildata);
                 // The text passes through the system default code page and back as ASCII. Every
                 // character here lies in 32 to 95, so the text comes back unchanged.
@@ -658,8 +658,7 @@ namespace TelriNix
         /// </summary>
         public void ZIKey(object sender, ExecutedRoutedEventArgs e)
         {
-            RoutedEventArgs args = new RoutedEventArgs();
-            this.Zoom_Click(sender, args);
+            this.Zoom_Click(sender, new RoutedEventArgs());
         }
 
         protected void Zoom_Click(object sender, RoutedEventArgs e)
@@ -669,8 +668,7 @@ namespace TelriNix
 
         public void ZOKey(object sender, ExecutedRoutedEventArgs e)
         {
-            RoutedEventArgs args = new RoutedEventArgs();
-            this.Zoom_OutClick(sender, args);
+            this.Zoom_OutClick(sender, new RoutedEventArgs());
         }
 
         protected void Zoom_OutClick(object sender, RoutedEventArgs e)
@@ -680,8 +678,7 @@ namespace TelriNix
 
         public void RzoomKey(object sender, ExecutedRoutedEventArgs e)
         {
-            RoutedEventArgs args = new RoutedEventArgs();
-            this.ResetZoom_Click(sender, args);
+            this.ResetZoom_Click(sender, new RoutedEventArgs());
         }
 
         protected void ResetZoom_Click(object sender, RoutedEventArgs e)
@@ -703,8 +700,7 @@ namespace TelriNix
 
         public void EmbossKey(object sender, ExecutedRoutedEventArgs e)
         {
-            RoutedEventArgs args = new RoutedEventArgs();
-            this.EmbossButton_Click(sender, args);
+            this.EmbossButton_Click(sender, new RoutedEventArgs());
         }
 
         protected void EmbossButton_Click(object sender, RoutedEventArgs e)

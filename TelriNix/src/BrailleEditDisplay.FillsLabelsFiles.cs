@@ -66,8 +66,7 @@ namespace TelriNix
 				pbrdd.BackColor = Color.Red;
 				// Tile wrap repeats the small resource bitmap across whatever area is filled later
 				// with texture.
-				Bitmap picrdd = Properties.Resources.rightdown;
-				texture = new TextureBrush(picrdd);
+				texture = new TextureBrush(Properties.Resources.rightdown);
 				texture.WrapMode = System.Drawing.Drawing2D.WrapMode.Tile;
 				FillButton1.ToolTip = "Fill On";
 			}
@@ -79,8 +78,7 @@ namespace TelriNix
 		/// </summary>
 		public void ScircleKey(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
 		{
-			System.Windows.RoutedEventArgs rr = new System.Windows.RoutedEventArgs();
-			SmallCircle_Click(sender, rr);
+			SmallCircle_Click(sender, new System.Windows.RoutedEventArgs());
 		}
 		
 		protected void SmallCircle_Click(object sender, System.Windows.RoutedEventArgs e)
@@ -110,8 +108,7 @@ namespace TelriNix
 				FillSelected = true;
 				FillButton1.Background = new SolidColorBrush(System.Windows.Media.Colors.Red);
 				pbSC.BackColor = Color.Red;
-				Bitmap picrdd = Properties.Resources.smallcircle;
-				texture = new TextureBrush(picrdd);
+				texture = new TextureBrush(Properties.Resources.smallcircle);
 				texture.WrapMode = System.Drawing.Drawing2D.WrapMode.Tile;
 				FillButton1.ToolTip = "Fill On";
 			}
@@ -119,8 +116,7 @@ namespace TelriNix
 
 		public void McircleKey(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
 		{
-			System.Windows.RoutedEventArgs rr = new System.Windows.RoutedEventArgs();
-			MedCircle_Click(sender, rr);
+			MedCircle_Click(sender, new System.Windows.RoutedEventArgs());
 		}
 		
 		protected void MedCircle_Click(object sender, System.Windows.RoutedEventArgs e)
@@ -151,8 +147,7 @@ namespace TelriNix
 				FillSelected = true;
 				FillButton1.Background = new SolidColorBrush(System.Windows.Media.Colors.Red);
 				pbMC.BackColor = Color.Red;
-				Bitmap picrdd = Properties.Resources.biggercircle;
-				texture = new TextureBrush(picrdd);
+				texture = new TextureBrush(Properties.Resources.biggercircle);
 				texture.WrapMode = System.Drawing.Drawing2D.WrapMode.Tile;
 				FillButton1.ToolTip = "Fill On";
 			}
@@ -160,8 +155,7 @@ namespace TelriNix
 
 		public void LcircleKey(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
 		{
-			System.Windows.RoutedEventArgs rr = new System.Windows.RoutedEventArgs();
-			BigCircle_Click(sender, rr);
+			BigCircle_Click(sender, new System.Windows.RoutedEventArgs());
 		}
 		
 		protected void BigCircle_Click(object sender, System.Windows.RoutedEventArgs e)
@@ -191,8 +185,7 @@ namespace TelriNix
 				FillSelected = true;
 				FillButton1.Background = new SolidColorBrush(System.Windows.Media.Colors.Red);
 				pbBC.BackColor = Color.Red;
-				Bitmap picrdd = Properties.Resources.bigcircle;
-				texture = new TextureBrush(picrdd);
+				texture = new TextureBrush(Properties.Resources.bigcircle);
 				texture.WrapMode = System.Drawing.Drawing2D.WrapMode.Tile;
 				FillButton1.ToolTip = "Fill On";
 			}
@@ -200,8 +193,7 @@ namespace TelriNix
 		
 		public void CwaveKey(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
 		{
-			System.Windows.RoutedEventArgs rr = new System.Windows.RoutedEventArgs();
-			Curvewave_Click(sender, rr);
+			Curvewave_Click(sender, new System.Windows.RoutedEventArgs());
 		}
 		
 		protected void Curvewave_Click(object sender, System.Windows.RoutedEventArgs e)
@@ -231,8 +223,7 @@ namespace TelriNix
 				FillSelected = true;
 				FillButton1.Background = new SolidColorBrush(System.Windows.Media.Colors.Red);
 				pbCW.BackColor = Color.Red;
-				Bitmap picrdd = Properties.Resources.curvewave;
-				texture = new TextureBrush(picrdd);
+				texture = new TextureBrush(Properties.Resources.curvewave);
 				texture.WrapMode = System.Drawing.Drawing2D.WrapMode.Tile;
 				FillButton1.ToolTip = "Fill On";
 			}
@@ -240,8 +231,7 @@ namespace TelriNix
 		
 		public void VCwaveKey(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
 		{
-			System.Windows.RoutedEventArgs rr = new System.Windows.RoutedEventArgs();
-			VCurvewave_Click(sender, rr);
+			VCurvewave_Click(sender, new System.Windows.RoutedEventArgs());
 		}
 		
 		protected void VCurvewave_Click(object sender, System.Windows.RoutedEventArgs e)
@@ -271,8 +261,7 @@ namespace TelriNix
 				FillSelected = true;
 				FillButton1.Background = new SolidColorBrush(System.Windows.Media.Colors.Red);
 				pbVCW.BackColor = Color.Red;
-				Bitmap picrdd = Properties.Resources.vertcurvewave;
-				texture = new TextureBrush(picrdd);
+				texture = new TextureBrush(Properties.Resources.vertcurvewave);
 				texture.WrapMode = System.Drawing.Drawing2D.WrapMode.Tile;
 				FillButton1.ToolTip = "Fill On";
 			}
@@ -286,8 +275,7 @@ namespace TelriNix
 		#region Text Entry
 		public void TextKey(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
 		{
-			System.Windows.RoutedEventArgs rr = new System.Windows.RoutedEventArgs();
-			TextEntry_click(sender, rr);
+			TextEntry_click(sender, new System.Windows.RoutedEventArgs());
 		}
 		
 		/// <summary>
@@ -311,8 +299,7 @@ namespace TelriNix
 		
 		public void SixkeyKey(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
 		{
-			System.Windows.RoutedEventArgs rr = new System.Windows.RoutedEventArgs();
-			SixKeyEntry_click(sender, rr);
+			SixKeyEntry_click(sender, new System.Windows.RoutedEventArgs());
 		}
 		
 		/// <summary>
@@ -535,8 +522,8 @@ namespace TelriNix
 				Graphics grr = Graphics.FromImage(bdp.Image);
 				grr.DrawImage(CorrectCopyImage, new Point((e.Location.X / 2) << 1, (e.Location.Y / 2) << 1));
 				grr.Dispose();
-				((Control)bdp).Invalidate();
-				((Control)BrailleDisplayPanel).Invalidate();
+				bdp.Invalidate();
+				BrailleDisplayPanel.Invalidate();
 			}
 			else
 			{				
@@ -569,8 +556,8 @@ namespace TelriNix
 			Graphics grr = Graphics.FromImage(bdp.Image);
 			grr.DrawImage(CorrectCopyImage, new Point((e.Location.X / 2) << 1, (e.Location.Y / 2) << 1));
 			grr.Dispose();
-			((Control)bdp).Invalidate();
-			((Control)BrailleDisplayPanel).Invalidate();
+			bdp.Invalidate();
+			BrailleDisplayPanel.Invalidate();
 		}
 		#endregion
 		#region Template Type 1
@@ -578,8 +565,7 @@ namespace TelriNix
 		
 		public void OpenKey(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
 		{
-			System.Windows.RoutedEventArgs rr = new System.Windows.RoutedEventArgs();
-			Open_Click(sender, rr);
+			Open_Click(sender, new System.Windows.RoutedEventArgs());
 		}
 		
 		/// <summary>
@@ -641,7 +627,7 @@ namespace TelriNix
 					string tmpstr = Encoding.GetEncoding(1252).GetString(fileBytes);
 					// The converter's second argument is 1 for the one exact embosser name tested
 					// and 2 for every other accepted name.
-					prnPages = Convertors.Convert.doConversion(tmpstr, Convert.ToInt32(embosserName == "Phoenix (silver)" ? 1 : 2));
+					prnPages = Convertors.Convert.doConversion(tmpstr, embosserName == "Phoenix (silver)" ? 1 : 2);
 					// A page wider than 12 inches: the converter has shown why, and nothing is opened.
 					if (prnPages.Contains("Error"))
 						return;
@@ -690,7 +676,6 @@ namespace TelriNix
 						}
 						DPISetting = dpi;
 					}
-					lines1[0] = lines1[0];
 					if (setup.Length > 2)
 						FormSize = System.Windows.Point.Parse(setup[2] + "," + setup[3]);
 					if (setup.Length > 4)
@@ -721,7 +706,6 @@ namespace TelriNix
 					// Files with no header are drawn as they are.
 					texttest = checkstr;
 				}
-				string[] lines = texttest.Split('\n');
 				bdp.Image = BrailleDisplay.InputToImage(texttest);
 				BrailleDisplayPanel.Image = BrailleDisplay.InputToImage(texttest);
 				// Loading replaces the undo history, so the opened page is its only entry and undo
@@ -738,8 +722,7 @@ namespace TelriNix
 
 		public void NewKey(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
 		{
-			System.Windows.RoutedEventArgs rr = new System.Windows.RoutedEventArgs();
-			New_Click(sender, rr);
+			New_Click(sender, new System.Windows.RoutedEventArgs());
 		}
 		
 		/// <summary>
@@ -764,8 +747,7 @@ namespace TelriNix
 		
 		public void NewResizeKey(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
 		{
-			System.Windows.RoutedEventArgs rr = new System.Windows.RoutedEventArgs();
-			NewResize_Click(sender, rr);
+			NewResize_Click(sender, new System.Windows.RoutedEventArgs());
 		}
 		
 		/// <summary>
@@ -806,8 +788,7 @@ namespace TelriNix
 		
 		public void SaveKey(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
 		{
-			System.Windows.RoutedEventArgs rr = new System.Windows.RoutedEventArgs();
-			Save_Click(sender, rr);
+			Save_Click(sender, new System.Windows.RoutedEventArgs());
 		}
 		
 		/// <summary>
@@ -841,7 +822,6 @@ namespace TelriNix
 							fd.FileName = fd.FileName + ".eet";
 					}
 					StreamWriter tr = new StreamWriter(fd.FileName);
-					EnhancedBitmap ImageFormat = new EnhancedBitmap((Bitmap)BrailleDisplayPanel.Image);
 					raisedDots = ((Bitmap)BrailleDisplay.FromRowsAndColumns(BrailleDisplayPanel.Image)).GetData().ToDots(128);
 					string EETstr = ConvertToAscii(raisedDots);
 					string setupstr = "settings,";
@@ -863,7 +843,6 @@ namespace TelriNix
 					// Everything, header included, is encrypted as one string, matching the single
 					// DecryptString call on open.
 					tr.Write(Cryptography.EncryptString(writestr));
-					string[] lines = EETstr.Split('\n');
 					tr.Close();
 					filechanged = false;
 				}
@@ -887,8 +866,7 @@ namespace TelriNix
 				if (MessageBox.Show("Save File First?", "Save?", buttons, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == System.Windows.Forms.DialogResult.Yes)
 				{
 					// Save_Click clears the changed flag once the file is written.
-					System.Windows.RoutedEventArgs rr = new System.Windows.RoutedEventArgs();
-					Save_Click(sender, rr);
+					Save_Click(sender, new System.Windows.RoutedEventArgs());
 				}
 			}
 			multiPictureForm.Show();
@@ -898,8 +876,7 @@ namespace TelriNix
 		#region Exit Type 1
 		public void ExitKey(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
 		{
-			System.Windows.RoutedEventArgs rr = new System.Windows.RoutedEventArgs();
-			Exit_Click(sender, rr);
+			Exit_Click(sender, new System.Windows.RoutedEventArgs());
 		}
 		
 		public void Exit_Click(object sender, System.Windows.RoutedEventArgs e)

@@ -90,8 +90,6 @@ namespace TelriNix
                       new BrailleDisplay.MouseEventHandler(Select_Start);
                 RestoreBackup();
 
-                SD.Point[] p = new SD.Point[2];
-
                 // store the 2nd selected point
                 polypoints[1] = new SD.Point((e.X / 2) * 2, (e.Y / 2) * 2);
 
@@ -138,12 +136,6 @@ namespace TelriNix
                 {
                     polypoints[1].Y = BrailleDisplayPanel.Image.Height - 1;
                 }
-
-                // fill list of polypoints in local variable
-                p[0].X = (int)(polypoints[0].X);
-                p[0].Y = (int)(polypoints[0].Y);
-                p[1].X = (int)(polypoints[1].X);
-                p[1].Y = (int)(polypoints[1].Y);
 
                 // size of the clipping area
                 x = Math.Abs(Math.Max(polypoints[0].X, polypoints[1].X) - Math.Min(polypoints[0].X, polypoints[1].X));
@@ -304,7 +296,6 @@ namespace TelriNix
         /// </summary>
         public void CutKey(Object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {
-            RoutedEventArgs ex = new RoutedEventArgs();
             CutButton_Click(sender, e);
         }
 
@@ -317,8 +308,7 @@ namespace TelriNix
         public void CopyKey(Object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {
             cutoperation = false; // do not cut anything
-            RoutedEventArgs ex = new RoutedEventArgs();
-            CopyButton_Click(sender, ex);
+            CopyButton_Click(sender, new RoutedEventArgs());
         }
 
 
@@ -329,8 +319,7 @@ namespace TelriNix
         public void CopyClipKey(Object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {
             cutoperation = false; // do not cut anything
-            RoutedEventArgs ex = new RoutedEventArgs();
-            CopyToClipboard_Click(sender, ex);
+            CopyToClipboard_Click(sender, new RoutedEventArgs());
         }
 
         public void CopyToClipboard_Click(Object sender, RoutedEventArgs e)
@@ -371,8 +360,7 @@ namespace TelriNix
         /// </summary>
         public void PasteKey(Object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {
-            RoutedEventArgs ex = new RoutedEventArgs();
-            PasteButton_Click(sender, ex);
+            PasteButton_Click(sender, new RoutedEventArgs());
         }
 
         /// <summary>
@@ -380,8 +368,7 @@ namespace TelriNix
         /// </summary>
         public void PasteClipKey(Object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {
-            RoutedEventArgs ex = new RoutedEventArgs();
-            PasteFromClipboard_Click(sender, ex);
+            PasteFromClipboard_Click(sender, new RoutedEventArgs());
         }
 
         public void PasteFromClipboard_Click(Object sender, RoutedEventArgs e)
@@ -546,8 +533,7 @@ namespace TelriNix
             // newToolStripMenuItem_Click disables RedoDrawing.
             if (!fillActive)
             {
-                RoutedEventArgs ex = new RoutedEventArgs();
-                Redo_Click(sender, ex);
+                Redo_Click(sender, new RoutedEventArgs());
             }
         }
 
@@ -586,8 +572,7 @@ namespace TelriNix
         //Ctrl-Z for Undo
         public void UndoKey(Object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {
-            RoutedEventArgs ex = new RoutedEventArgs();
-            UndoButton_Click(sender, ex);
+            UndoButton_Click(sender, new RoutedEventArgs());
         }
 
         /// <summary>
@@ -676,8 +661,7 @@ namespace TelriNix
         //Ctrl-D for Dot Intensity
         public void DotInKey(Object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {
-            RoutedEventArgs ex = new RoutedEventArgs();
-            DotIntensity_Click(sender, ex);
+            DotIntensity_Click(sender, new RoutedEventArgs());
         }
 
         /// <summary>
@@ -719,8 +703,7 @@ namespace TelriNix
                 if (dl == System.Windows.Forms.DialogResult.Yes)
                 {
                     filechanged = false;
-                    RoutedEventArgs ex = new RoutedEventArgs();
-                    Save_Click(sender, ex);
+                    Save_Click(sender, new RoutedEventArgs());
                     GetLabel.EnableMouseClicks();
                 }
                 if (dl == System.Windows.Forms.DialogResult.Cancel)
@@ -770,8 +753,7 @@ namespace TelriNix
         public void CustomFillKey(Object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {
             // Command binding for the custom fill toggle.
-            RoutedEventArgs ex = new RoutedEventArgs();
-            CustomFill_Click(sender, ex);
+            CustomFill_Click(sender, new RoutedEventArgs());
         }
 
         private void CustomFill_Click(object sender, RoutedEventArgs e)
@@ -903,7 +885,7 @@ namespace TelriNix
             {
                 BrailleDisplayPanel.Image = bdp.Image;
             }
-            BrailleDisplayPanel.Zoom = (float)4.5;
+            BrailleDisplayPanel.Zoom = 4.5f;
         }
 
         private void imageSave(object sender, EventArgs e)
@@ -1068,8 +1050,7 @@ namespace TelriNix
                 // events. This method does not clear closedclick, so later closings go straight to
                 // clearing pstyle.
                 closedclick = true;
-                RoutedEventArgs e1 = new RoutedEventArgs();
-                PenStyle_Click(sender, e1);
+                PenStyle_Click(sender, new RoutedEventArgs());
             }
             pstyle = null;
         }

@@ -100,11 +100,6 @@ namespace TelriNix
 					(double)(e.Location.X - CircleCenter.Value.X), 2) +
 					Math.Pow(
 					(double)(e.Location.Y - CircleCenter.Value.Y), 2));
-			Pen p = new Pen(Brushes.Black, pensize);
-			p.DashCap = System.Drawing.Drawing2D.DashCap.Round;
-			p.DashPattern = new float[] { 2f, 2f, 2f, 2f };
-			HatchBrush diag_cross =
-				new HatchBrush(HatchStyle.Trellis, Color.Black, Color.LightGray);
 			// The outline uses the configured pen width and dash style.
 			Pen p1 = new Pen(System.Drawing.Color.Black, pensize);
 			p1.DashStyle = penStyle;
@@ -117,8 +112,6 @@ namespace TelriNix
 				, (int)(CircleCenter.Value.Y - radDouble),
 				(int)(radDouble * 2), (int)(radDouble * 2));
 			g1.Dispose();
-			p.Dispose();
-			diag_cross.Dispose();
 			p1.Dispose();
 			bdp.Invalidate();
 			BrailleDisplayPanel.Invalidate();

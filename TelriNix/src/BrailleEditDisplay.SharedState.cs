@@ -16,7 +16,7 @@ namespace TelriNix
 	{
 		protected static double DPI_SCALING_FACTOR = 1.0;
 		protected static bool GRID_LINES_ON = true;
-		protected static decimal dotintensity = (decimal)2.0;
+		protected static decimal dotintensity = 2.0M;
 		/// <summary>
 		/// Fully qualified because System.Windows also defines Point; null means no centre is set,
 		/// which is distinct from a centre at (0,0).

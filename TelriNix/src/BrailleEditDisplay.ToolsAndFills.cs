@@ -120,8 +120,7 @@ namespace TelriNix
 		/// </summary>
 		public void CircleKey(object sender, ExecutedRoutedEventArgs e)
 		{
-			RoutedEventArgs x = new RoutedEventArgs();
-			CircleButton_Click(sender, x);
+			CircleButton_Click(sender, new RoutedEventArgs());
 		}
 		/// <summary>
 		/// Same pattern as the line tool: release everything, mark this button checked and red,
@@ -140,8 +139,7 @@ namespace TelriNix
 		/// </summary>
 		public void RectangleKey(object sender, ExecutedRoutedEventArgs e)
 		{
-			RoutedEventArgs x = new RoutedEventArgs();
-			RectangleButton_Click(sender, x);
+			RectangleButton_Click(sender, new RoutedEventArgs());
 		}
 		/// <summary>
 		/// Release, then check and highlight, then call DrawRectangle to start drawing.
@@ -155,8 +153,7 @@ namespace TelriNix
 		}
 		public void EllipseKey(object sender, ExecutedRoutedEventArgs e)
 		{
-			RoutedEventArgs x = new RoutedEventArgs();
-			EllipseButton_Click(sender, x);
+			EllipseButton_Click(sender, new RoutedEventArgs());
 		}
 		/// <summary>
 		/// Ellipse tool activation, following the same release, highlight and setup order.
@@ -170,8 +167,7 @@ namespace TelriNix
 		}
 		public void PolygonKey(object sender, ExecutedRoutedEventArgs e)
 		{
-			RoutedEventArgs x = new RoutedEventArgs();
-			PolygonButton_Click(sender, x);
+			PolygonButton_Click(sender, new RoutedEventArgs());
 		}
 		/// <summary>
 		/// Polygon tool activation, following the same release, highlight and setup order.
@@ -185,8 +181,7 @@ namespace TelriNix
 		}
 		public void CurveKey(object sender, ExecutedRoutedEventArgs e)
 		{
-			RoutedEventArgs x = new RoutedEventArgs();
-			CurveButton_Click(sender, x);
+			CurveButton_Click(sender, new RoutedEventArgs());
 		}
 		/// <summary>
 		/// Curve tool activation; its setup method is drawCurve, matching the drawCurve_ handlers
@@ -201,8 +196,7 @@ namespace TelriNix
 		}
 		public void DotKey(object sender, ExecutedRoutedEventArgs e)
 		{
-			RoutedEventArgs x = new RoutedEventArgs();
-			DotButton_Click(sender, x);
+			DotButton_Click(sender, new RoutedEventArgs());
 		}
 		/// <summary>
 		/// Dot tool activation, following the same release, highlight and setup order.
@@ -219,8 +213,7 @@ namespace TelriNix
 		/// </summary>
 		public void ReraseKey(object sender, ExecutedRoutedEventArgs e)
 		{
-			RoutedEventArgs x = new RoutedEventArgs();
-			Erase_Click(sender, x);
+			Erase_Click(sender, new RoutedEventArgs());
 		}
 		/// <summary>
 		/// Activates rectangle erasing through Rectangle_Erase after all other tools are released.
@@ -237,8 +230,7 @@ namespace TelriNix
 		/// </summary>
 		public void PeraseKey(object sender, ExecutedRoutedEventArgs e)
 		{
-			RoutedEventArgs x = new RoutedEventArgs();
-			ErasePolygon_Click(sender, x);
+			ErasePolygon_Click(sender, new RoutedEventArgs());
 		}
 		/// <summary>
 		/// The polygon eraser uses PolygonErase as its checked item and ErasePolygon as its
@@ -256,8 +248,7 @@ namespace TelriNix
 		/// </summary>
 		public void WidthCommand(object sender, ExecutedRoutedEventArgs e)
 		{
-			RoutedEventArgs x = new RoutedEventArgs();
-			PenWidthButton1_Click(sender, x);
+			PenWidthButton1_Click(sender, new RoutedEventArgs());
 		}
 		/// <summary>
 		/// Focus comes first, and opening the submenu then leaves the width choices ready for
@@ -274,10 +265,9 @@ namespace TelriNix
 		/// </summary>
 		public void WoneKey(object sender, ExecutedRoutedEventArgs e)
 		{
-			RoutedEventArgs x = new RoutedEventArgs();
 			System.Windows.Controls.MenuItem w = new System.Windows.Controls.MenuItem();
 			w.Name = "Widthone";
-			PenWidthButton_Click(w, x);
+			PenWidthButton_Click(w, new RoutedEventArgs());
 		}
 
 		/// <summary>
@@ -285,20 +275,18 @@ namespace TelriNix
 		/// </summary>
 		public void WtwoKey(object sender, ExecutedRoutedEventArgs e)
 		{
-			RoutedEventArgs x = new RoutedEventArgs();
 			System.Windows.Controls.MenuItem w = new System.Windows.Controls.MenuItem();
 			w.Name = "Widthtwo";
-			PenWidthButton_Click(w, x);
+			PenWidthButton_Click(w, new RoutedEventArgs());
 		}
 		/// <summary>
 		/// Same name trick, selecting the third width (pensize 6).
 		/// </summary>
 		public void WthreeKey(object sender, ExecutedRoutedEventArgs e)
 		{
-			RoutedEventArgs x = new RoutedEventArgs();
 			System.Windows.Controls.MenuItem w = new System.Windows.Controls.MenuItem();
 			w.Name = "Widththree";
-			PenWidthButton_Click(w, x);
+			PenWidthButton_Click(w, new RoutedEventArgs());
 		}
         /// <summary>
         /// Same name trick, selecting the fourth width (pensize 8); note the capital F in
@@ -306,10 +294,9 @@ namespace TelriNix
         /// </summary>
         public void WfourKey(object sender, ExecutedRoutedEventArgs e)
         {
-            RoutedEventArgs x = new RoutedEventArgs();
             System.Windows.Controls.MenuItem w = new System.Windows.Controls.MenuItem();
             w.Name = "WidthFour";
-            PenWidthButton_Click(w, x);
+            PenWidthButton_Click(w, new RoutedEventArgs());
         }
 		/// <summary>
 		/// Maps the sender's Name to a width: Widthone gives 2, Widthtwo 4, Widththree 6 and
@@ -333,8 +320,7 @@ namespace TelriNix
 
 		public void OutlineKey(object sender, ExecutedRoutedEventArgs e)
 		{
-			RoutedEventArgs x = new RoutedEventArgs();
-			Outline_Click(sender, x);
+			Outline_Click(sender, new RoutedEventArgs());
 		}
 		/// <summary>
 		/// Toggles outline mode. Turning it on rebuilds pensize from whichever width item is
@@ -376,8 +362,7 @@ namespace TelriNix
 		}
 		public void FillKey(object sender, ExecutedRoutedEventArgs e)
 		{
-			RoutedEventArgs x = new RoutedEventArgs();
-			Fill_Click(sender, x);
+			Fill_Click(sender, new RoutedEventArgs());
 		}
 
 		/// <summary>
@@ -417,22 +402,19 @@ namespace TelriNix
 				pbWave.Top = 5;
 				pbWave.Left = 6;
 				// Each resource image is scaled to a 36 by 36 thumbnail inside the 50-pixel box.
-				System.Drawing.Bitmap xw = new System.Drawing.Bitmap(Properties.Resources.waves, 36, 36);
-				pbWave.Image = xw;
+				pbWave.Image = new System.Drawing.Bitmap(Properties.Resources.waves, 36, 36);
 				pbHWave.Name = "pbh";
 				pbHWave.Height = pbWave.Height;
 				pbHWave.Width = pbWave.Width;
 				pbHWave.Top = pbWave.Top;
 				pbHWave.Left = pbWave.Left + 70;
-				xw = new System.Drawing.Bitmap(Properties.Resources.verticalwave, 36, 36);
-				pbHWave.Image = xw;
+				pbHWave.Image = new System.Drawing.Bitmap(Properties.Resources.verticalwave, 36, 36);
 				pbldd.Name = "pbl";
 				pbldd.Height = pbWave.Height;
 				pbldd.Width = pbWave.Width;
 				pbldd.Top = pbWave.Top;
 				pbldd.Left = pbHWave.Left + 70;
-				xw = new System.Drawing.Bitmap(Properties.Resources.leftdown, 36, 36);
-				pbldd.Image = xw;
+				pbldd.Image = new System.Drawing.Bitmap(Properties.Resources.leftdown, 36, 36);
 				pbrdd.Name = "pbr";
 				pbrdd.Height = pbWave.Height;
 				pbrdd.Width = pbWave.Width;
@@ -440,44 +422,38 @@ namespace TelriNix
 				// left edge of 6.
 				pbrdd.Top = pbldd.Top + 70;
 				pbrdd.Left = pbWave.Left;
-				xw = new System.Drawing.Bitmap(Properties.Resources.rightdown, 36, 36);
-				pbrdd.Image = xw;
+				pbrdd.Image = new System.Drawing.Bitmap(Properties.Resources.rightdown, 36, 36);
 				pbSC.Name = "pbs";
 				pbSC.Height = pbWave.Height;
 				pbSC.Width = pbWave.Width;
 				pbSC.Top = pbrdd.Top;
 				pbSC.Left = pbrdd.Left + 70;
-				xw = new System.Drawing.Bitmap(Properties.Resources.smallcircle, 36, 36);
-				pbSC.Image = xw;
+				pbSC.Image = new System.Drawing.Bitmap(Properties.Resources.smallcircle, 36, 36);
 				pbMC.Name = "pbm";
 				pbMC.Height = pbWave.Height;
 				pbMC.Width = pbWave.Width;
 				pbMC.Top = pbrdd.Top;
 				pbMC.Left = pbSC.Left + 70;
-				xw = new System.Drawing.Bitmap(Properties.Resources.biggercircle, 36, 36);
-				pbMC.Image = xw;
+				pbMC.Image = new System.Drawing.Bitmap(Properties.Resources.biggercircle, 36, 36);
 				pbBC.Name = "pbb";
 				pbBC.Height = pbWave.Height;
 				pbBC.Width = pbWave.Width;
 				// The third row sits 70 below the second row, at top 145.
 				pbBC.Top = pbrdd.Top + 70;
 				pbBC.Left = pbWave.Left;
-				xw = new System.Drawing.Bitmap(Properties.Resources.bigcircle, 36, 36);
-				pbBC.Image = xw;
+				pbBC.Image = new System.Drawing.Bitmap(Properties.Resources.bigcircle, 36, 36);
 				pbCW.Name = "pbc";
 				pbCW.Height = pbWave.Height;
 				pbCW.Width = pbWave.Width;
 				pbCW.Top = pbBC.Top;
 				pbCW.Left = pbBC.Left + 70;
-				xw = new System.Drawing.Bitmap(Properties.Resources.curvewave, 36, 36);
-				pbCW.Image = xw;
+				pbCW.Image = new System.Drawing.Bitmap(Properties.Resources.curvewave, 36, 36);
 				pbVCW.Name = "pbv";
 				pbVCW.Height = pbWave.Height;
 				pbVCW.Width = pbWave.Width;
 				pbVCW.Top = pbBC.Top;
 				pbVCW.Left = pbCW.Left + 70;
-				xw = new System.Drawing.Bitmap(Properties.Resources.vertcurvewave, 36, 36);
-				pbVCW.Image = xw;
+				pbVCW.Image = new System.Drawing.Bitmap(Properties.Resources.vertcurvewave, 36, 36);
 				buttonClose.Name = "butcls";
 				// The close button is 25 high and 80 wide, at top 215 and left 61, so it sits
 				// roughly centred under the middle column, which starts at 76.
@@ -665,8 +641,7 @@ namespace TelriNix
 		/// </summary>
 		public void HwaveKey(object sender, ExecutedRoutedEventArgs e)
 		{
-			RoutedEventArgs x = new RoutedEventArgs();
-			SetHorizontalWave_Click(sender, x);
+			SetHorizontalWave_Click(sender, new RoutedEventArgs());
 		}
 		/// <summary>
 		/// The menu click and the palette's "pbw" box both end in SetHorizontalWave.
@@ -707,8 +682,7 @@ namespace TelriNix
 				pbWave.BackColor = System.Drawing.Color.Red;
 				// The pattern bitmap is used at full resource size for the brush, unlike the 36 by
 				// 36 palette thumbnails.
-				System.Drawing.Bitmap fill = Properties.Resources.waves;
-				texture = new TextureBrush(fill);
+				texture = new TextureBrush(Properties.Resources.waves);
 				// Tile mode repeats the bitmap across the whole filled area.
 				texture.WrapMode = WrapMode.Tile;
 				FillButton1.ToolTip = "Fill On";
@@ -716,8 +690,7 @@ namespace TelriNix
 		}
 		public void VwaveKey(object sender, ExecutedRoutedEventArgs e)
 		{
-			RoutedEventArgs x = new RoutedEventArgs();
-			SetVerticalWave_Click(sender, x);
+			SetVerticalWave_Click(sender, new RoutedEventArgs());
 		}
 		protected void SetVerticalWave_Click(object sender, RoutedEventArgs e)
 		{
@@ -746,16 +719,14 @@ namespace TelriNix
 				FillSelected = true;
                 FillButton1.Background = new SolidColorBrush(System.Windows.Media.Colors.Red);
 				pbHWave.BackColor = System.Drawing.Color.Red;
-				System.Drawing.Bitmap fill = Properties.Resources.verticalwave;
-				texture = new TextureBrush(fill);
+				texture = new TextureBrush(Properties.Resources.verticalwave);
 				texture.WrapMode = WrapMode.Tile;
 				FillButton1.ToolTip = "Fill On";
 			}
 		}
 		public void LeftdownKey(object sender, ExecutedRoutedEventArgs e)
 		{
-			RoutedEventArgs x = new RoutedEventArgs();
-			LeftDown_Click(sender, x);
+			LeftDown_Click(sender, new RoutedEventArgs());
 		}
 		protected void LeftDown_Click(object sender, RoutedEventArgs e)
 		{
@@ -783,8 +754,7 @@ namespace TelriNix
 				FillSelected = true;
                 FillButton1.Background = new SolidColorBrush(System.Windows.Media.Colors.Red);
 				pbldd.BackColor = System.Drawing.Color.Red;
-				System.Drawing.Bitmap fill = Properties.Resources.leftdown;
-				texture = new TextureBrush(fill);
+				texture = new TextureBrush(Properties.Resources.leftdown);
 				texture.WrapMode = WrapMode.Tile;
 				FillButton1.ToolTip = "Fill On";
 			}
@@ -794,8 +764,7 @@ namespace TelriNix
 		/// </summary>
 		public void RightdownKey(object sender, ExecutedRoutedEventArgs e)
 		{
-			RoutedEventArgs x = new RoutedEventArgs();
-			RightDown_Click(sender, x);
+			RightDown_Click(sender, new RoutedEventArgs());
 		}
 		/// <summary>
 		/// Forwards to RightDown, which the palette's "pbr" box also calls.

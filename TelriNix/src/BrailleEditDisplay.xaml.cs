@@ -341,8 +341,7 @@ namespace TelriNix
                 if (dpi_fract_part == 1 || dpi_fract_part == 2)
                 {
                     object sender = "prnFiles";
-                    System.Windows.RoutedEventArgs e = new System.Windows.RoutedEventArgs();
-                    this.Open_Click(sender, e);
+                    this.Open_Click(sender, new System.Windows.RoutedEventArgs());
                 }
             }
         }
@@ -532,7 +531,7 @@ namespace TelriNix
                     char ESC = Convert.ToChar(27);
                     char NL = Convert.ToChar(10);
                     char EOT = Convert.ToChar(26);
-                    fileText += Convert.ToChar(26).ToString();
+                    fileText += EOT.ToString();
                     // In high-definition mode, DPI 20, 25, 50 and 100 get a long prefix that
                     // differs only in the digit after "Fgg" and carries the dot intensity; any
                     // other DPI, and non-high-definition mode, get the short prefix.
@@ -560,12 +559,12 @@ namespace TelriNix
                                     + "W@" + ESC.ToString() + "Fgg6" + ESC.ToString() + "F1" + dotintensity.ToString(MyCulture) + NL.ToString() + NL.ToString() + EOT.ToString();
                                 break;
                             default:
-                                DotsConfig = Convert.ToChar(27).ToString() + 'T' + Convert.ToChar(64 + (int)FormSize.Y).ToString() + Convert.ToChar(27).ToString() + "Ftg1" + Convert.ToChar(26).ToString();
+                                DotsConfig = ESC.ToString() + 'T' + Convert.ToChar(64 + (int)FormSize.Y).ToString() + ESC.ToString() + "Ftg1" + EOT.ToString();
                                 break;
                         }
                     }
                     else
-                        DotsConfig = Convert.ToChar(27).ToString() + 'T' + Convert.ToChar(64 + (int)FormSize.Y).ToString() + Convert.ToChar(27).ToString() + "Ftg1" + Convert.ToChar(26).ToString();
+                        DotsConfig = ESC.ToString() + 'T' + Convert.ToChar(64 + (int)FormSize.Y).ToString() + ESC.ToString() + "Ftg1" + EOT.ToString();
                     // The chosen control prefix is placed in front of the page text.
                     fileText = DotsConfig + fileText;
                     // For these three embosser names the page text is discarded and replaced by a
@@ -715,9 +714,9 @@ namespace TelriNix
             g.Dispose();
 
             //Make the drawing black and white.
-            ((System.Drawing.Bitmap)new_bitmap).SetData(JalvaVik.Filters.PerPixel.PerPixelFilter.RunFilterAsync(((System.Drawing.Bitmap)new_bitmap).GetData(), JalvaVik.Filters.PerPixel.PerPixelFilters.BlackAndWhite, null));
+            new_bitmap.SetData(JalvaVik.Filters.PerPixel.PerPixelFilter.RunFilterAsync(new_bitmap.GetData(), JalvaVik.Filters.PerPixel.PerPixelFilters.BlackAndWhite, null));
 
-            return (System.Drawing.Bitmap)new_bitmap;
+            return new_bitmap;
         }
 
         /// <summary>
@@ -728,15 +727,15 @@ namespace TelriNix
         /// </summary>
         public System.Drawing.Bitmap CreateSource(System.Windows.Media.Imaging.WriteableBitmap a_braille_graphic)
         {
-            System.Drawing.Image new_bitmap = new System.Drawing.Bitmap((int)(EmbossableArea.X * 2), (int)(EmbossableArea.Y * 2));
-            System.Drawing.Image source = new System.Drawing.Bitmap(a_braille_graphic.PixelWidth, a_braille_graphic.PixelHeight);
-            ((System.Drawing.Bitmap)source).SetData(a_braille_graphic.GetData());
+            System.Drawing.Bitmap new_bitmap = new System.Drawing.Bitmap((int)(EmbossableArea.X * 2), (int)(EmbossableArea.Y * 2));
+            System.Drawing.Bitmap source = new System.Drawing.Bitmap(a_braille_graphic.PixelWidth, a_braille_graphic.PixelHeight);
+            source.SetData(a_braille_graphic.GetData());
             System.Drawing.Graphics g = Graphics.FromImage(new_bitmap);
             g.Clear(System.Drawing.Color.LightGray);
             g.Dispose();
 
-            System.Drawing.Color[,] target_graphic = ((System.Drawing.Bitmap)new_bitmap).GetData();
-            System.Drawing.Color[,] source_graphic = ((System.Drawing.Bitmap)source).GetData();
+            System.Drawing.Color[,] target_graphic = new_bitmap.GetData();
+            System.Drawing.Color[,] source_graphic = source.GetData();
 
             for (int source_col = 0; source_col <= source_graphic.GetUpperBound(1); source_col++)
             {
@@ -756,8 +755,8 @@ namespace TelriNix
                     target_graphic[source_row + (int)((DPISetting == 17d ? 16.66 : DPISetting) * Margins.X * 2), source_col + (int)((DPISetting == 17d ? 16.66 : DPISetting) * Margins.Y * 2)] = source_graphic[source_row, source_col];
                 }
             }
-            ((System.Drawing.Bitmap)new_bitmap).SetData(target_graphic);
-            return (System.Drawing.Bitmap)new_bitmap;
+            new_bitmap.SetData(target_graphic);
+            return new_bitmap;
         }
 
         #region Methods

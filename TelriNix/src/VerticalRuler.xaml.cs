@@ -32,12 +32,12 @@ namespace TelriNix
 				// a count of 0 is treated as 1. Example: Maximum 10 and count 8 give a tick of
 				// 0.3125 and a large step of 1.25. This setter does not redraw, so set the count
 				// before IntervalLength.
-				TopMarginSlider.TickFrequency = TopMarginSlider.Maximum / (4d * (IntervalCount == 0d ? 1d : IntervalCount / 1d));
-				TopMarginSlider.SmallChange = TopMarginSlider.Maximum / (4d * (IntervalCount == 0d ? 1d : IntervalCount / 1d));
-				TopMarginSlider.LargeChange = TopMarginSlider.Maximum / (1d * (IntervalCount == 0d ? 1d : IntervalCount / 1d));
-				BottomMarginSlider.TickFrequency = BottomMarginSlider.Maximum / (4d * (IntervalCount == 0d ? 1d : IntervalCount / 1d));
-				BottomMarginSlider.SmallChange = BottomMarginSlider.Maximum / (4d * (IntervalCount == 0d ? 1d : IntervalCount / 1d));
-				BottomMarginSlider.LargeChange = BottomMarginSlider.Maximum / (1d * (IntervalCount == 0d ? 1d : IntervalCount / 1d));
+				TopMarginSlider.TickFrequency = TopMarginSlider.Maximum / (4d * (IntervalCount == 0d ? 1d : IntervalCount));
+				TopMarginSlider.SmallChange = TopMarginSlider.Maximum / (4d * (IntervalCount == 0d ? 1d : IntervalCount));
+				TopMarginSlider.LargeChange = TopMarginSlider.Maximum / (IntervalCount == 0d ? 1d : IntervalCount);
+				BottomMarginSlider.TickFrequency = BottomMarginSlider.Maximum / (4d * (IntervalCount == 0d ? 1d : IntervalCount));
+				BottomMarginSlider.SmallChange = BottomMarginSlider.Maximum / (4d * (IntervalCount == 0d ? 1d : IntervalCount));
+				BottomMarginSlider.LargeChange = BottomMarginSlider.Maximum / (IntervalCount == 0d ? 1d : IntervalCount);
 			}
 		}
 
@@ -57,7 +57,7 @@ namespace TelriNix
 			get {
 				// Example: slider value 2.5 of 10 with a count of 8 gives a bottom margin of 2
 				// inches.
-				return BottomMarginSlider.Value / BottomMarginSlider.Maximum * (IntervalCount / 1d);
+				return BottomMarginSlider.Value / BottomMarginSlider.Maximum * IntervalCount;
 			}
 		}
 		public event EventHandler BottomMarginChanged;
@@ -66,7 +66,7 @@ namespace TelriNix
 			get {
 				// Inverted because the top slider starts at its maximum: a value of 10 gives 0
 				// inches, and 7.5 of 10 with a count of 8 gives 2 inches.
-				return (1d - TopMarginSlider.Value / TopMarginSlider.Maximum) * (IntervalCount / 1d);
+				return (1d - TopMarginSlider.Value / TopMarginSlider.Maximum) * IntervalCount;
 			}
 		}
 		public event EventHandler TopMarginChanged;
@@ -89,47 +89,47 @@ namespace TelriNix
             for (int i = 0; i < this.IntervalCount + 0.5 && !double.IsInfinity(this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength)); i++)
 			{
 				this.RulerCanvas.Children.Add(new Line() {
-					Y1 = (double)this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength) * i,
-					X1 = (double)0,
-					Y2 = (double)this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength) * i,
-					X2 = (double)0.5 * this.ActualWidth,
-					StrokeThickness = (double)1,
+					Y1 = this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength) * i,
+					X1 = 0,
+					Y2 = this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength) * i,
+					X2 = 0.5 * this.ActualWidth,
+					StrokeThickness = 1,
 					Stroke = new SolidColorBrush(Colors.Black)
 				});
                 this.RulerCanvas.Children.Add(new Line() {
-					Y1 = (double)this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength) * i + (double)0.5 * (double)this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength),
-					X1 = (double)0,
-					Y2 = (double)this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength) * i + (double)0.5 * (double)this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength),
-					X2 = (double)0.25 * this.ActualWidth,
-					StrokeThickness = (double)1,
+					Y1 = this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength) * i + 0.5 * this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength),
+					X1 = 0,
+					Y2 = this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength) * i + 0.5 * this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength),
+					X2 = 0.25 * this.ActualWidth,
+					StrokeThickness = 1,
 					Stroke = new SolidColorBrush(Colors.Black)
 				});
                 this.RulerCanvas.Children.Add(new Line() {
-					Y1 = (double)this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength) * i + (double)0.25 * (double)this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength),
-					X1 = (double)0,
-					Y2 = (double)this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength) * i + (double)0.25 * (double)this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength),
-					X2 = (double)0.12 * this.ActualWidth,
-					StrokeThickness = (double)1,
+					Y1 = this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength) * i + 0.25 * this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength),
+					X1 = 0,
+					Y2 = this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength) * i + 0.25 * this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength),
+					X2 = 0.12 * this.ActualWidth,
+					StrokeThickness = 1,
 					Stroke = new SolidColorBrush(Colors.Black)
 				});
                 this.RulerCanvas.Children.Add(new Line() {
-					Y1 = (double)this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength) * i + (double)0.75 * (double)this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength),
-					X1 = (double)0,
-					Y2 = (double)this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength) * i + (double)0.75 * (double)this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength),
-					X2 = (double)0.12 * this.ActualWidth,
-					StrokeThickness = (double)1,
+					Y1 = this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength) * i + 0.75 * this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength),
+					X1 = 0,
+					Y2 = this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength) * i + 0.75 * this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength),
+					X2 = 0.12 * this.ActualWidth,
+					StrokeThickness = 1,
 					Stroke = new SolidColorBrush(Colors.Black)
 				});
-                if ((i != 0))
+                if (i != 0)
 				{
 					TextBlock label = new TextBlock() {
 						Text = i.ToString() + "in",
-						FontSize = (double)8
+						FontSize = 8
 					};
 					// Each label sits 12 px above its tick; for i = 3 at pitch 50, that puts its
 					// top at 138.
-					Canvas.SetTop(label, (double)this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength) * i - (double)12);
-					Canvas.SetLeft(label, (double)0.2 * this.ActualWidth);
+					Canvas.SetTop(label, this.RulerCanvas.ActualHeight / (this.IntervalCount * this.IntervalLength) * i - 12);
+					Canvas.SetLeft(label, 0.2 * this.ActualWidth);
                     this.RulerCanvas.Children.Add(label);
 				}
 			}
