@@ -438,7 +438,6 @@ namespace TelriNix
 				return;
 			}
 			string tmpSix = sixkey;
-			Keys key = e.KeyCode;
 			e.Handled = true;
 			e.SuppressKeyPress = true;
 			

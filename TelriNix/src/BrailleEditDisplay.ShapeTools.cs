@@ -507,12 +507,9 @@ namespace TelriNix
 				// Copies indices 0 through polypointcount. For example, a count of 3 yields four
 				// points, and DrawPolygon joins the last one back to the first.
 				Point[] point = new Point[polypointcount + 1];
-				Point[] pt = new Point[polypointcount + 1];
 				for (short i = 0; i < polypointcount + 1; ++i)
 				{
 					point[i] = polypoints[i];
-					pt[i].X = (int)(double)polypoints[i].X;
-					pt[i].Y = (int)(double)polypoints[i].Y;
 				}
 				Graphics g = Graphics.FromImage(BrailleDisplayPanel.Image);
 				g.DrawPolygon(p1, point);
@@ -641,8 +638,6 @@ namespace TelriNix
 
 			g.Dispose();
 			Graphics g1 = Graphics.FromImage(bdp.Image);
-			System.Drawing.Color[,] colorBitmap1 =
-				((Bitmap)bdp.Image).GetData();
 			// The colour for bdp comes from the test on the panel image, so both images receive
 			// the same dot colour.
 			if (erasing == true)
@@ -710,12 +705,6 @@ namespace TelriNix
 		{
 			RestoreBackup();
 			Graphics g = Graphics.FromImage(BrailleDisplayPanel.Image);
-			double radDouble =
-				Math.Sqrt(
-				Math.Pow(
-				(double)(e.Location.X - CircleCenter.Value.X), 2) +
-				Math.Pow(
-				(double)(e.Location.Y - CircleCenter.Value.Y), 2));
 			// The box is normalised like the rectangle tool's, so the drag can go in any
 			// direction.
 			Pen erasePen = new Pen(Brushes.Black, 2);
@@ -725,13 +714,6 @@ namespace TelriNix
 				   Math.Abs(Math.Max(CircleCenter.Value.Y, e.Y) - Math.Min(CircleCenter.Value.Y, e.Y)));
 			g.Dispose();
 			Graphics g1 = Graphics.FromImage(bdp.Image);
-
-			radDouble =
-				Math.Sqrt(
-				Math.Pow(
-				(double)(e.Location.X - CircleCenter.Value.X), 2) +
-				Math.Pow(
-				(double)(e.Location.Y - CircleCenter.Value.Y), 2));
 			g1.DrawRectangle(erasePen, Math.Min(CircleCenter.Value.X, e.X),
 				   Math.Min(CircleCenter.Value.Y, e.Y),
 				   Math.Abs(Math.Max(CircleCenter.Value.X, e.X) - Math.Min(CircleCenter.Value.X, e.X)),

@@ -359,7 +359,6 @@ namespace TelriNix
             FulleFileName fFileName = new FulleFileName();
             if (multiPictureForm.multiselected == true)
             {
-                int count = 1;
                 foreach (multipicdisplay.MultiPictureForm.FulleFileName set in multiPictureForm.lister)
                 {
                     if (set.checkedbox == true)
@@ -374,7 +373,6 @@ namespace TelriNix
                         fFileName.highdef = set.highdef;
                         fFileName.dots = set.dots;
                         lister.Add(fFileName);
-                        count++;
                     }
                 }
                 multiPictureForm.multiselected = false;
